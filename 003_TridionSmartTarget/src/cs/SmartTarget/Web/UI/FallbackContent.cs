@@ -1,0 +1,9 @@
+using System.Web.UI;
+
+namespace Tridion.SmartTarget.Web.UI
+{
+    public class FallbackContent : Control
+    { 
+        // no additional functionality
+    }
+}

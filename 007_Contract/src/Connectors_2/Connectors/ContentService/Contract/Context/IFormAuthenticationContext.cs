@@ -1,0 +1,36 @@
+using Garletor.Connectors.Common.Contract.Authorization;
+
+namespace Garletor.Connectors.ContentService.Contract.Context;
+
+/// <summary>
+/// Form authentication context
+/// </summary>
+[CLSCompliant(true)]
+public interface IFormAuthenticationContext
+{
+    /// <summary>
+    /// Gets Authentication entity
+    /// </summary>
+    AuthenticationEntity AuthenticationEntity { get; }
+
+    /// <summary>
+    /// Disconnect
+    /// </summary>
+    /// <param name="cancellationToken"></param>
+    /// <returns></returns>
+    Task Disconnect(CancellationToken cancellationToken = default);
+
+    /// <summary>
+    /// Check if authentication is performed
+    /// </summary>
+    /// <param name="cancellationToken"></param>
+    /// <returns></returns>
+    Task<bool> IsAuthenticated(CancellationToken cancellationToken = default);
+
+    /// <summary>
+    /// Initiate authentication
+    /// </summary>
+    /// <param name="cancellationToken"></param>
+    /// <returns></returns>
+    Task<OAuthToken> Authenticate(CancellationToken cancellationToken = default);
+}

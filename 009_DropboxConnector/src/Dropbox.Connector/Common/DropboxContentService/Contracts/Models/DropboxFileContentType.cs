@@ -1,0 +1,8 @@
+namespace Garletor.Connectors.DropboxContentService.Contracts.Models
+{
+	public enum DownloadContextType
+	{
+		Asset,
+		Thumbnail
+	}
+}

@@ -1,0 +1,8 @@
+namespace Garletor.Connectors.Tridion.BrightcoveConnector.Entities
+{
+    public enum EntityType
+    {
+        Playlist,
+        Video
+    }
+}

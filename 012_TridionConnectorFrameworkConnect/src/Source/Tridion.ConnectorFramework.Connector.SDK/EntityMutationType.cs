@@ -1,0 +1,9 @@
+namespace Tridion.ConnectorFramework.Connector.SDK
+{
+    public enum EntityMutationType
+    {
+        NoMutation,
+        CreateEntity,
+        UpdateEntity
+    }
+}

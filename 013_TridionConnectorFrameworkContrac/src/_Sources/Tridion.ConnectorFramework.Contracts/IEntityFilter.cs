@@ -1,0 +1,11 @@
+using Tridion.Remoting.Contracts;
+
+namespace Tridion.ConnectorFramework.Contracts
+{
+    public interface IEntityFilter : IValueObject
+    {
+        IEntityIdentity Context { get; }
+        string SearchText { get; }
+        string EntityType { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Tridion.Remoting.Contracts
+{
+    public enum ValueObjectFieldSelector
+    {
+        ALL = 0,
+        CUSTOM_FIELDS = 1
+    }
+}

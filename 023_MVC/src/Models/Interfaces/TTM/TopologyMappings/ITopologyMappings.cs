@@ -1,0 +1,7 @@
+namespace Tridion.Web.UI.Models.Interfaces.TTM
+{
+    public interface IWSTopologyMappings
+    {
+        string GetMappings();
+    }
+}
