@@ -10,6 +10,7 @@ using Tridion.ConnectorFramework.Contracts.Capabilities;
 using Tridion.ConnectorFramework.Contracts.Connector;
 using Tridion.ConnectorFramework.Contracts.Logging;
 using Tridion.ConnectorFramework.Contracts.Schema;
+using Tridion.Remoting.Contracts;
 using ConnectorLogger = Tridion.ConnectorFramework.Connector.SDK.Connector.ConnectorLogger;
 
 namespace Tridion.ConnectorFramework.Connector.SDK

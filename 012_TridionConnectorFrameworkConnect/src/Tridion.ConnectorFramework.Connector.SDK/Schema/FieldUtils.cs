@@ -65,7 +65,7 @@ namespace Tridion.ConnectorFramework.Connector.SDK.Schema
 			}
 			else if (typeof(IValueObject).IsAssignableFrom(type))
 			{
-				return FieldType.Object;
+				return FieldType.Nested;
 			}
 			else
 			{

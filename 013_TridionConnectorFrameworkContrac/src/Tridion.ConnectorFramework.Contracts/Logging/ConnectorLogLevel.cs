@@ -28,6 +28,10 @@ namespace Tridion.ConnectorFramework.Contracts.Logging
         /// <summary>
         /// A SYstem error that impairs the whole system. Use this level when the connector prevents the system from working correctly.
         /// </summary>
-        Critical
+        Critical,
+        /// <summary>
+        /// The same as <see cref="Information"/>.
+        /// </summary>
+        Info = Information
     }
 }

@@ -56,6 +56,10 @@ namespace Tridion.ConnectorFramework.Contracts.Schema
         BinaryReference,
         EntityReference,
         NestedSchema,
+        Money,
+        Number = Integer,
+        Nested = NestedSchema,
+        NESTED = NestedSchema,
     }
 
     public enum ListType

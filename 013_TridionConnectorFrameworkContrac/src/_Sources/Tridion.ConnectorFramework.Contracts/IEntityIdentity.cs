@@ -49,6 +49,31 @@ namespace Tridion.ConnectorFramework.Contracts
         /// <summary>
         /// Indicates an entity that can't contain other entities, like a media item.
         /// </summary>
-        Leaf
+        Leaf,
+
+        /// <summary>
+        /// A folder: the same as <see cref="Container"/>.
+        /// </summary>
+        Folder = Container,
+
+        /// <summary>
+        /// A file: the same as <see cref="Leaf"/>.
+        /// </summary>
+        File = Leaf,
+
+        /// <summary>
+        /// An item: the same as <see cref="Leaf"/>.
+        /// </summary>
+        Item = Leaf,
+
+        /// <summary>
+        /// A bundle of entities.
+        /// </summary>
+        Bundle,
+
+        /// <summary>
+        /// A master entity.
+        /// </summary>
+        Master
     }
 }

@@ -18,6 +18,11 @@ namespace Tridion.ConnectorFramework.Contracts
         /// <summary>
         /// Includes only leaf entities.
         /// </summary>
-        LeafsOnly
+        LeafsOnly,
+
+        /// <summary>
+        /// The same as <see cref="All"/>.
+        /// </summary>
+        Any = All
     }
 }

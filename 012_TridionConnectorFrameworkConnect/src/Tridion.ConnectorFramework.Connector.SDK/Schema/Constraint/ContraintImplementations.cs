@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Tridion.ConnectorFramework.Contracts.Schema;
 using Tridion.ConnectorFramework.Contracts.Schema.Constraint;
 
 namespace Tridion.ConnectorFramework.Connector.SDK.Schema.Constraint
