@@ -10,7 +10,7 @@ namespace Garletor.Connectors.Core.Content
 			NullValueHandling = NullValueHandling.Ignore
 		};
 
-        public static string Serialize(object obj, bool ignoreSerializerSettings = false)
+        public static string Serialize(this object obj, bool ignoreSerializerSettings = false)
         {
 	        if (obj == null || obj.ToString() == string.Empty)
 	        {
@@ -29,7 +29,7 @@ namespace Garletor.Connectors.Core.Content
 			return !ignoreSerializerSettings ? JsonConvert.DeserializeObject(value, type, SerializerSettings) : JsonConvert.DeserializeObject(value, type);
         }
 
-        public static T Deserialize<T>(string value, bool ignoreSerializerSettings = false)
+        public static T Deserialize<T>(this string value, bool ignoreSerializerSettings = false)
         {
 	        if (string.IsNullOrWhiteSpace(value))
 	        {
