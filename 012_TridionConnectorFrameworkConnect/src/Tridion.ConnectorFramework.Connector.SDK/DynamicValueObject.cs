@@ -84,7 +84,7 @@ namespace Tridion.ConnectorFramework.Connector.SDK
             {
                 return expectedType != null && expectedType.IsValueType ? Activator.CreateInstance(expectedType) : value;
             }
-            if (value.GetType().IsAssignableFrom(expectedType))
+            if (expectedType.IsAssignableFrom(value.GetType()))
                 return value;
 
             var underlyingType = Nullable.GetUnderlyingType(expectedType);

@@ -35,7 +35,7 @@ namespace Tridion.ConnectorFramework.Connector.SDK
 				{
 					return _startIndex;
 				}
-				return _pageIndex * PageSize;
+				return _pageIndex == -1 ? 0 : _pageIndex * PageSize;
 			}
 			set
 			{

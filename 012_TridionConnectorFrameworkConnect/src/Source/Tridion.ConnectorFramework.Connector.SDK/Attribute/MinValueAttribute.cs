@@ -29,7 +29,7 @@ namespace Tridion.ConnectorFramework.Connector.SDK.Attribute
             }
             if (IntMinValue != null)
             {
-                return new MinFloatValueConstraint(IntMinValue ?? -1);
+                return new MinIntValueConstraint(IntMinValue ?? -1);
             }
 
             return null;

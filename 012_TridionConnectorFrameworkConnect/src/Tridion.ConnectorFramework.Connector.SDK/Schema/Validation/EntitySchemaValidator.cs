@@ -41,6 +41,10 @@ namespace Tridion.ConnectorFramework.Connector.SDK.Schema.Validation
 
             foreach (var fieldName in dynamicValueObject.GetFieldNames())
             {
+                if (!(valueObjectToValidate is IDynamicValueObject) && !schema.Fields.Any(f => f.Name.Equals(fieldName)))
+                {
+                    continue; // a property without [SchemaField] is not a schema field
+                }
                 var fieldValue = dynamicValueObject.GetField(fieldName);
                 ValidateField(fieldName, fieldValue, schema);
             }
@@ -85,7 +89,7 @@ namespace Tridion.ConnectorFramework.Connector.SDK.Schema.Validation
                 }
             }
 
-            if (field.List && !(valueType is IEnumerable) && !valueType.IsGenericType)
+            if (field.List && !typeof(IEnumerable).IsAssignableFrom(valueType) && !valueType.IsGenericType)
             {
                 throw new ValidationException(string.Format(Resources.FieldIsExpectingAListNotType, field.Name, valueType.FullName));
             }

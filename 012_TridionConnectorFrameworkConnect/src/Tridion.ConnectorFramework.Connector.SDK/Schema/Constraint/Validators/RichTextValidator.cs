@@ -41,7 +41,7 @@ namespace Tridion.ConnectorFramework.Connector.SDK.Schema.Constraint.Validators
         {
             get
             {
-                return typeof(IRegexConstraint);
+                return typeof(IRichTextConstraint);
             }
         }
     }
