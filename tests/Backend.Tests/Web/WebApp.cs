@@ -1,0 +1,52 @@
+// Test-side entry to the IIS stand-in (Servers.WebServer) over the repository's web/ folder: tests of every area
+// may call WebApp.Get/Send (one request through ASP.NET's runtime, in-process) or WebApp.BaseUrl (an HTTP
+// listener on a free 127.0.0.1 port, started once).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Servers;
+
+namespace Backend.Tests.Web
+{
+    public static class WebApp
+    {
+        private static readonly object Lock = new object();
+        private static WebServer server;
+
+        /// <summary>The web/ folder of the repository (the one holding web.config).</summary>
+        public static string Dir
+        {
+            get { return WebServer.FindWebDir(AppDomain.CurrentDomain.BaseDirectory); }
+        }
+
+        /// <summary>Base URL (ending in /) of the stand-in listening over web/.</summary>
+        public static string BaseUrl
+        {
+            get
+            {
+                lock (Lock)
+                {
+                    if (server == null) server = WebServer.Start(Dir);
+                    return server.BaseUrl;
+                }
+            }
+        }
+
+        /// <summary>GET through ASP.NET; headers as "Name: value".</summary>
+        public static WebResponseData Get(string pathAndQuery, params string[] headers)
+        {
+            return Send("GET", pathAndQuery, null, headers);
+        }
+
+        public static WebResponseData Send(string verb, string pathAndQuery, string body, params string[] headers)
+        {
+            var list = headers.Select(h => new KeyValuePair<string, string>(h.Substring(0, h.IndexOf(':')).Trim(), h.Substring(h.IndexOf(':') + 1).Trim())).ToList();
+            if (!list.Any(h => h.Key == "Host")) list.Add(new KeyValuePair<string, string>("Host", "127.0.0.1"));
+            if (!list.Any(h => h.Key == "User-Agent")) list.Add(new KeyValuePair<string, string>("User-Agent", "Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0 Safari/537.36"));
+            var bytes = body == null ? null : Encoding.UTF8.GetBytes(body);
+            if (bytes != null) list.Add(new KeyValuePair<string, string>("Content-Length", bytes.Length.ToString()));
+            return WebServer.Process(Dir, verb, pathAndQuery, list, bytes);
+        }
+    }
+}
