@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Security;
 using System.Text;
+using Tridion.ContentManager;
 using Tridion.ContentManager.AudienceManagement;
 using Tridion.ContentManager.CommunicationManagement;
 using Tridion.ContentManager.Templating;
