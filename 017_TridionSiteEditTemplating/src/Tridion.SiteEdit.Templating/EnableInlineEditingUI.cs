@@ -358,7 +358,7 @@ namespace Tridion.SiteEdit.Templating
                     if (xPath == null && metadataSchema && component.Metadata != null)
                     {
                         // Search in Metadata part
-                        xPath = FindItemFieldXPath(parts, 0, new ItemFields(component.Metadata, component.Schema));
+                        xPath = FindItemFieldXPath(parts, 0, new ItemFields(component.Metadata, component.MetadataSchema));
                         if (xPath != null)
                         {
                             xPath = "tcm:Metadata/custom:" + component.Metadata.LocalName + "/" + xPath;
