@@ -27,8 +27,12 @@ namespace Tridion.ContentManager
         Category = 512,
         Keyword = 1024,
         TemplateBuildingBlock = 2048,
+        VirtualFolder = 8192,
         PublicationTarget = 65537,
-        TargetType = 65538
+        TargetType = 65538,
+        MultimediaType = 65544,
+        User = 65552,
+        Group = 65568
     }
 
     /// <summary>A TCM URI: tcm:publication-item[-type][-vversion].</summary>
@@ -57,6 +61,15 @@ namespace Tridion.ContentManager
             ItemId = itemId;
             ItemType = itemType;
             Version = version;
+        }
+
+        public TcmUri(int itemId, ItemType itemType, int publicationId) : this(publicationId, itemId, itemType)
+        {
+        }
+
+        public static bool IsNullOrUriNull(TcmUri uri)
+        {
+            return uri == null || uri.ItemId == 0 && uri.PublicationId == 0;
         }
 
         public int PublicationId { get; private set; }
