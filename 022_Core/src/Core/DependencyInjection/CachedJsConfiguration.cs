@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Web;
+using Tridion.Web.UI.Core.Configuration.Resources.Filtering;
 
 namespace Tridion.Web.UI.Core
 {
@@ -256,7 +257,7 @@ namespace Tridion.Web.UI.Core
 		#region PreprocessContents
 		protected virtual string PreprocessContents(string contents)
 		{
-			List<Configuration.Resources.Filtering.TextFilter> filters = FilterManager.GetFilters(Configuration.Resources.ResourceType.Script);
+			List<Configuration.Resources.Filtering.TextFilter> filters = FilterManager.GetFilters(ResourceType.Script);
 			if (filters != null && filters.Count > 0)
 			{
 				foreach (Configuration.Resources.Filtering.TextFilter filter in filters)
