@@ -5,6 +5,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Security;
+using System.Security.Claims;
 using System.Threading;
 using System.Web;
 using System.Web.Caching;

@@ -13,9 +13,12 @@ namespace Tridion.Web.CMUtils
 	/// If you see a securityIntegration element without a domainSpecificLogin element, 
 	/// you must pass a WindowsCoreServiceClient or HttpCoreServiceClient. 
 	/// </summary>
-	public interface ICoreServiceWrapper : ISessionAwareCoreService { 
+	public interface ICoreServiceWrapper : ISessionAwareCoreService, System.IDisposable { 
 		ClientCredentials ClientCredentials { get; }
 		ServiceEndpoint Endpoint { get; }
+		CommunicationState State { get; }
+		void Abort();
+		void Close();
 	}
 
 	/// <summary>

@@ -11,5 +11,13 @@ namespace Tridion.Web.UI.Core
 		}
 
 		public string Name { get; private set; }
+
+		/// <summary>
+		/// The URL of the editor's theme folder (edt:settings/edt:theme/edt:path).
+		/// </summary>
+		public string ThemeUrl
+		{
+			get { return ConfigurationManager.GetEditorThemeUrl(Name); }
+		}
 	}
 }

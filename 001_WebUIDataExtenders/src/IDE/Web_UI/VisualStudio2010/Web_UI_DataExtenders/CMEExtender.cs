@@ -12,10 +12,11 @@ using Tridion.Web.UI.Core.Diagnostics;
 using Tridion.Web.UI.Core.Extensibility;
 using Tridion.Web.UI.DataExtenders.Resources;
 using Tridion.Web.UI.Editors.CME.Http;
-using Tridion.Web.UI.Models.TCM54;
-using Tridion.Web.UI.Models.TCM54.Interfaces;
+using Tridion.Web.CMUtils;
+using Tridion.Web.UI.Models.Interfaces.DTO;
 
 using www.dorlelia.com.ContentManager.R6; 
+using ApplicationData = www.dorlelia.com.ContentManager.R6.ApplicationData;
 
 using Drawing = System.Drawing;
 using Drawing2D = System.Drawing.Drawing2D;
@@ -390,9 +391,9 @@ namespace Tridion.Web.UI.DataExtenders
                                 { // Note: need root IDs only for --new--
                                     try
                                     {
-                                        IWSGeneral ws = new R5WSImpl();
-                                        rootFolderId = ws.GetRootFolderId(publicationId);
-                                        rootStructureGroupId = ws.GetRootStructureGroupId(publicationId);
+                                        PublicationRootItems ws = CMSession.GetPublicationRootItems(publicationId);
+                                        rootFolderId = ws.RootFolderId;
+                                        rootStructureGroupId = ws.RootStructureGroupId;
                                     }
                                     catch
                                     { }
@@ -1602,7 +1603,7 @@ namespace Tridion.Web.UI.DataExtenders
                 {
                     using (XmlReader r = reader.ReadSubtree())
                     {
-                        using (TDSEWrapper tdse = new TDSEWrapper())
+                        using (CMSession tdse = CMSession.GetInstance())
                         {
                             SaveUserPreferences(tdse, r);
                         }
@@ -1671,7 +1672,7 @@ namespace Tridion.Web.UI.DataExtenders
                         writer.WriteAttributes(reader, false);
                         if (reader.Depth == 0)
                         {
-                            using (TDSEWrapper tdse = new TDSEWrapper())
+                            using (CMSession tdse = CMSession.GetInstance())
                             {
                                 GetUserPreferences(tdse, writer);
                                 GetRuntimeInfo(tdse, writer);
@@ -1719,7 +1720,7 @@ namespace Tridion.Web.UI.DataExtenders
             return result;
         }
 
-        private static void SaveUserPreferences(TDSEWrapper tdse, XmlReader reader)
+        private static void SaveUserPreferences(CMSession tdse, XmlReader reader)
         {
             reader.MoveToContent();
 
@@ -1742,7 +1743,7 @@ namespace Tridion.Web.UI.DataExtenders
             }
         }
 
-        private static void GetUserPreferences(TDSEWrapper tdse, XmlWriter writer)
+        private static void GetUserPreferences(CMSession tdse, XmlWriter writer)
         {
             string customXml = String.Empty;
             using (SessionAwareCoreService2010Client client = new SessionAwareCoreService2010Client())
@@ -1777,7 +1778,7 @@ namespace Tridion.Web.UI.DataExtenders
 
         }
 
-        private static void GetRuntimeInfo(TDSEWrapper tdse, XmlWriter writer)
+        private static void GetRuntimeInfo(CMSession tdse, XmlWriter writer)
         {
             writer.WriteStartElement("Runtime");
 
