@@ -56,10 +56,11 @@ namespace Tridion.Web.UI.Models.R5LegacyConverter
         /// <returns>Encapsulates all features of XML Conversion.</returns>
         public static XMLConverter GetInstance(ISessionAwareCoreService client, int languageId)
         {
-            _instance._coreServiceClient = client;
+            var converter = new XMLConverter();
+            converter._coreServiceClient = client;
             if (languageId > 0)
-                _instance._userLanguageId = languageId;
-            return _instance;
+                converter._userLanguageId = languageId;
+            return converter;
         }
 
         private XMLConverter() { }

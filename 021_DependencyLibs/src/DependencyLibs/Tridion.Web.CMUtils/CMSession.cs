@@ -139,6 +139,7 @@ namespace Tridion.Web.CMUtils
 						permission = true;
 						publication = true;
 						workflow = true;
+						publish = true;
 					}
 					else
 					{
@@ -416,8 +417,8 @@ namespace Tridion.Web.CMUtils
 			entry.Locale = locale;
 			entry.LastCheckTime = DateTime.Now;
 
-			_userData.LanguageId = language;
-			_userData.LocaleId = locale;
+			UserData.LanguageId = language;
+			UserData.LocaleId = locale;
 		}
 
 		/// <summary>
