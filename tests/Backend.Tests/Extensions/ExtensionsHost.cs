@@ -183,6 +183,24 @@ namespace Backend.Tests.Extensions
             return Request(request => SaveUserSettings(xml, request));
         }
 
+        private static System.ServiceModel.Web.WebServiceHost _echoHost;
+
+        /// <summary>Hosts the echo service in this application on a free 127.0.0.1 port; gives its address.</summary>
+        public string StartEchoService()
+        {
+            if (_echoHost == null)
+            {
+                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                _echoHost = new System.ServiceModel.Web.WebServiceHost(typeof(EchoService), new Uri("http://127.0.0.1:" + port + "/echo/"));
+                _echoHost.AddServiceEndpoint(typeof(IEchoService), new System.ServiceModel.WebHttpBinding(), "");
+                _echoHost.Open();
+            }
+            return _echoHost.BaseAddresses[0].ToString();
+        }
+
         public object[] Pipelines()
         {
             return new object[] { new Pipeline().Extensions[0].GetHashCode(), new Pipeline().Extensions[0].GetHashCode(), new Pipeline().Extensions[0].GetType().FullName };
@@ -259,26 +277,43 @@ namespace Backend.Tests.Extensions
         }
     }
 
-    /// <summary>A data extender of the tests: on "Echo" it changes the text parameter and marks the request and response XML.</summary>
+    [System.ServiceModel.ServiceContract]
+    public interface IEchoService
+    {
+        [System.ServiceModel.OperationContract]
+        [System.ServiceModel.Web.WebInvoke(Method = "POST", RequestFormat = System.ServiceModel.Web.WebMessageFormat.Json, ResponseFormat = System.ServiceModel.Web.WebMessageFormat.Json)]
+        [DataExtenderBehavior(XmlReaderRequestParameter = "xml")]
+        string Echo(string xml);
+    }
+
+    /// <summary>A WCF service of the tests: answers the request XML it received inside an echo element.</summary>
+    public class EchoService : IEchoService
+    {
+        public string Echo(string xml)
+        {
+            return "<echo>" + xml + "</echo>";
+        }
+    }
+
+    /// <summary>A data extender of the tests: on "Echo" it marks the request XML and the response XML.</summary>
     public class EchoExtender : DataExtender
     {
-        public override XmlTextReader ProcessRequest(XmlTextReader reader, PipelineContext context)
+        private static XmlTextReader Mark(XmlTextReader reader, string value)
         {
-            if ((string)context.Parameters["command"] != "Echo") return reader;
-            context.Parameters["text"] = ((string)context.Parameters["text"]).ToUpperInvariant();
             var document = new XmlDocument();
             document.Load(reader);
-            document.DocumentElement.SetAttribute("extended", "request");
+            document.DocumentElement.SetAttribute("extended", value);
             return ExtensionsHost.Reader(document.OuterXml);
+        }
+
+        public override XmlTextReader ProcessRequest(XmlTextReader reader, PipelineContext context)
+        {
+            return (string)context.Parameters["command"] == "Echo" ? Mark(reader, "request") : reader;
         }
 
         public override XmlTextReader ProcessResponse(XmlTextReader reader, PipelineContext context)
         {
-            if ((string)context.Parameters["command"] != "Echo") return reader;
-            var document = new XmlDocument();
-            document.Load(reader);
-            document.DocumentElement.SetAttribute("extended", "response");
-            return ExtensionsHost.Reader(document.OuterXml);
+            return (string)context.Parameters["command"] == "Echo" ? Mark(reader, "response") : reader;
         }
 
         public override string Name
