@@ -138,7 +138,7 @@ namespace Tridion.Web.UI.Core
 
                                     foreach (string file in _files)
                                     {
-                                        modifiedTime = Utils.GetFileModificationDate(file, false);
+                                        modifiedTime = new DateTime(Math.Max(modifiedTime.Ticks, Utils.GetFileModificationDate(file, false).Ticks));
                                         if (modifiedTime > _lastCheckTime)
                                         {
                                             _contents = null;

@@ -25,13 +25,13 @@ namespace Tridion.Web.UI.Core
 			_pagePath = page.MapPath(page.Request.Url.LocalPath);
 		}
 
-		public virtual DateTime GetLastModifiedTime(CachedResourceType resourceType, List<ICachedResource> checkedResources)
+		public override DateTime GetLastModifiedTime(CachedResourceType resourceType, List<ICachedResource> checkedResources)
 		{
 			DateTime result;
 
 			if (_file == null) _file = CachedResourcesManager.GetResource("file::" + _pagePath, delegate { return new CachedFile(_pagePath); });
 			DateTime fileTime = _file.GetLastModifiedTime(checkedResources);		  // actual .aspx file
-			DateTime baseTime = base.GetLastModifiedTime(checkedResources);		    // resources declared in the page
+			DateTime baseTime = base.GetLastModifiedTime(resourceType, checkedResources);		    // resources declared in the page
 			result = (fileTime > baseTime) ? fileTime : baseTime;
 			return result;
 		}

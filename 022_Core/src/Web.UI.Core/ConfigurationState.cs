@@ -349,7 +349,7 @@ namespace Tridion.Web.UI.Core
                                     // once both the install path and the configuration file are known the file is merged
                                     if (!String.IsNullOrEmpty(nextElementBuilder) && !String.IsNullOrEmpty(nextElementFileBuilder))
                                     {
-                                        ReadMergedXml(xWriter, Path.Combine(nextElementBuilder, nextElementFileBuilder));
+                                        ReadMergedXml(xWriter, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, nextElementBuilder, nextElementFileBuilder));
                                         nextElementFileBuilder = null;
                                     }
                                 }

@@ -39,6 +39,44 @@ namespace Backend.Tests.Web
             return Send("GET", pathAndQuery, null, headers);
         }
 
+        /// <summary>Runs a public static method of a test type inside the ASP.NET application (its statics, its configuration).</summary>
+        public static object Invoke(Type type, string methodName)
+        {
+            return WebServer.Invoke(Dir, type, methodName);
+        }
+
+        /// <summary>A file of the web folder ("Core/Scripts/Core.js").</summary>
+        public static string File(string relativePath)
+        {
+            return System.IO.Path.Combine(Dir, relativePath.Replace('/', System.IO.Path.DirectorySeparatorChar));
+        }
+
+        /// <summary>Starts "Servers.exe web" over a web folder in a process of its own, sends one GET, stops the process.</summary>
+        public static System.Net.Http.HttpResponseMessage GetFromOwnServer(string dir, string pathAndQuery)
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string servers = typeof(WebServer).Assembly.Location;
+            string args = "web --dir \"" + dir + "\" --port " + port;
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var start = new System.Diagnostics.ProcessStartInfo(mono ? "mono" : servers, mono ? "\"" + servers + "\" " + args : args) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var process = System.Diagnostics.Process.Start(start))
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                try
+                {
+                    process.StandardOutput.ReadLine(); // "web: serving ..." once listening
+                    return client.GetAsync("http://127.0.0.1:" + port + pathAndQuery).Result;
+                }
+                finally
+                {
+                    process.Kill();
+                }
+            }
+        }
+
         public static WebResponseData Send(string verb, string pathAndQuery, string body, params string[] headers)
         {
             var list = headers.Select(h => new KeyValuePair<string, string>(h.Substring(0, h.IndexOf(':')).Trim(), h.Substring(h.IndexOf(':') + 1).Trim())).ToList();

@@ -59,7 +59,7 @@ namespace Tridion.Web.UI.Core.Extensibility
             // Map real method parameters to pipeline parameters
             foreach (ParameterInfo pi in desiredInterfaceMethodBase.GetParameters())
             {
-                if (methodParameterValues == null && pi.Position == 0)
+                if (methodParameterValues == null)
                 {
                     pipelineParameters.Add(pi.Name, null);
                 }
@@ -123,7 +123,7 @@ namespace Tridion.Web.UI.Core.Extensibility
             // Map real method parameters to pipeline parameters
             foreach (ParameterInfo pi in desiredInterfaceMethodBase.GetParameters())
             {
-                if (methodParameterValues == null && pi.Position == 0)
+                if (methodParameterValues == null)
                 {
                     pipelineParameters.Add(pi.Name, null);
                 }

@@ -28,7 +28,7 @@ namespace Tridion.Web.UI.Core
 			_pagePath = page.MapPath(page.Request.Url.LocalPath);
 		}
 
-		public virtual DateTime GetLastModifiedTime(CachedResourceType resourceType, List<ICachedResource> checkedResources)
+		public override DateTime GetLastModifiedTime(CachedResourceType resourceType, List<ICachedResource> checkedResources)
 		{
 			// get last modified time of the containing page
 			if ( _file == null )
@@ -42,7 +42,7 @@ namespace Tridion.Web.UI.Core
 			DateTime pageLastModiefiedTime = _file.GetLastModifiedTime(checkedResources);
 
 			// get last modifief time of its stylesheets
-			DateTime resourcesLastModiefiedTime = base.GetLastModifiedTime(checkedResources);
+			DateTime resourcesLastModiefiedTime = base.GetLastModifiedTime(resourceType, checkedResources);
 
 			// determine the last modified time of both
 			DateTime lastModifiedTime = pageLastModiefiedTime > resourcesLastModiefiedTime ? pageLastModiefiedTime : resourcesLastModiefiedTime;

@@ -23,9 +23,9 @@ namespace Tridion.Web.UI.Core
 			return string.Format("<!-- {0} -->\r\n", text);
 		}
 
-		public virtual DateTime GetLastModifiedTime(CachedResourceType resourceType, List<ICachedResource> checkedResources)
+		public override DateTime GetLastModifiedTime(CachedResourceType resourceType, List<ICachedResource> checkedResources)
 		{
-			DateTime fileLastModifiedTime = base.GetLastModifiedTime(checkedResources);
+			DateTime fileLastModifiedTime = base.GetLastModifiedTime(resourceType, checkedResources);
 			DateTime configurationLastModifiedTime = ConfigurationManager.LastModifiedTime;
 			return fileLastModifiedTime > configurationLastModifiedTime ? fileLastModifiedTime : configurationLastModifiedTime;
 		}

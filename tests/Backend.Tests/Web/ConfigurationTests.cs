@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Xml;
+using Tridion.Web.UI.Core.Extensibility;
+using Xunit;
+
+namespace Backend.Tests.Web
+{
+    // W1 rules: the configuration is validated against the schemas, per merged file; the extensibility pipeline that
+    // the configuration's data extenders run through.
+    public class ConfigurationTests
+    {
+        [Theory]
+        [InlineData("<vdir>Sample</vdir>", "<vdir>Sample</vdir><unknown />", "System.config", "unknown")]
+        [InlineData("<theme>", "<theme><colour>red</colour>", "Sample.config", "colour")]
+        public void InvalidConfigurationFileIsReported(string find, string replace, string file, string element)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "webcore-invalid-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Copy(WebApp.Dir, dir);
+                string path = Directory.GetFiles(dir, file, SearchOption.AllDirectories)[0];
+                File.WriteAllText(path, File.ReadAllText(path).Replace(find, replace));
+                // a process of its own: a second application over a copy of web/bin would share this process's Servers types
+                var r = WebApp.GetFromOwnServer(dir, "/Core/Resources.axd?cnt=config");
+                Assert.Equal(500, (int)r.StatusCode);
+                string text = r.Content.ReadAsStringAsync().Result;
+                Assert.Contains("Loading configuration file &quot;" + path + "&quot; failed", text);
+                Assert.Contains(element, text);
+            }
+            finally
+            {
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
+        }
+
+        private static void Copy(string from, string to)
+        {
+            foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(d.Replace(from, to));
+            }
+            Directory.CreateDirectory(to);
+            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                File.Copy(f, f.Replace(from, to));
+            }
+        }
+
+        [Fact]
+        public void PipelineMapsEveryParameterWhenNoValuesAreGiven()
+        {
+            Assert.Equal("command:reader;reader;item;filter=null,null", WebApp.Invoke(typeof(PipelineProbe), "Run"));
+        }
+    }
+
+    public static class PipelineProbe
+    {
+        // Runs inside the ASP.NET application, where the pipeline reads the data extenders from the configuration.
+        public static string Run()
+        {
+            return Extend("tcm:1-1", "all");
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string Extend(string item, string filter)
+        {
+            var result = new Pipeline().ProcessRequest(new XmlTextReader(new StringReader("<Item/>")), null);
+            return string.Join(";", result.Keys) + "=" + (result["item"] ?? "null") + "," + (result["filter"] ?? "null");
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Backend.Tests.Web
+{
+    // W3/W4: the HTTP modules and the pages of 022, through ASP.NET over web/.
+    public class ModuleAndPageTests
+    {
+        private const string Service = "/Core/Services/Communicator.svc/Invoke";
+
+        [Fact]
+        public void ServiceCallsNeedTheCsrfTokenCookieAndHeader()
+        {
+            var noToken = WebApp.Send("POST", Service, "[]", "Content-Type: application/json");
+            Assert.Equal(409, noToken.Status);
+            string cookie = noToken.Header("Set-Cookie");
+            Assert.StartsWith("X-Tridion-Token=", cookie);
+            string token = cookie.Substring("X-Tridion-Token=".Length).Split(';')[0];
+
+            var cookieOnly = WebApp.Send("POST", Service, "[]", "Content-Type: application/json", "Cookie: X-Tridion-Token=" + token);
+            Assert.Equal(409, cookieOnly.Status);
+            var wrongHeader = WebApp.Send("POST", Service, "[]", "Content-Type: application/json", "Cookie: X-Tridion-Token=" + token, "X-Tridion-Token: other");
+            Assert.Equal(409, wrongHeader.Status);
+            var expired = "0-" + DateTime.Now.AddHours(-2).AddYears(-2000).Ticks.ToString("x");
+            Assert.Equal(409, WebApp.Send("POST", Service, "[]", "Content-Type: application/json", "Cookie: X-Tridion-Token=" + expired, "X-Tridion-Token: " + expired).Status);
+
+            var ok = WebApp.Send("POST", Service, "[]", "Content-Type: application/json", "Cookie: X-Tridion-Token=" + token, "X-Tridion-Token: " + token);
+            Assert.Equal(200, ok.Status);
+            Assert.Equal("[]", ok.Text);
+        }
+
+        [Fact]
+        public void UnsupportedBrowserIsRefusedOnPages()
+        {
+            var refused = WebApp.Get("/Editors/Sample/Views/Item.aspx?type=tcm:16", "User-Agent: Lynx/2.8");
+            Assert.Equal(500, refused.Status);
+            Assert.Contains("This browser is not supported.", refused.Text);
+            Assert.Equal(200, WebApp.Get("/Editors/Sample/Views/Item.aspx?type=tcm:16", "User-Agent: Mozilla/5.0 Firefox/120.0").Status);
+            Assert.Equal(200, WebApp.Get("/Editors/Sample/Views/Default.aspx?mode=js", "User-Agent: Lynx/2.8").Status);
+        }
+
+        [Fact]
+        public void ItemUrlIsRewrittenToTheEditorOfItsType()
+        {
+            var r = WebApp.Get("/Editors/Sample/item.aspx?type=tcm:16");
+            Assert.Equal(200, r.Status);
+            Assert.Contains("Item tcm:16", r.Text);
+            var unknown = WebApp.Get("/Editors/Sample/item.aspx?type=tcm:99");
+            Assert.Equal(500, unknown.Status);
+            Assert.Contains("No item editor is defined for item type &quot;tcm:99&quot;.", unknown.Text);
+        }
+
+        [Fact]
+        public void IconAndVersionedUrlsAreRewrittenToTheirFiles()
+        {
+            var icon = WebApp.Get("/Editors/Sample/icon.png?name=folder&size=16");
+            Assert.Equal(File.ReadAllBytes(WebApp.File("Editors/Sample/Themes/Default/Icons/folder_16.png")), icon.Body);
+            Assert.Equal(404, WebApp.Get("/Editors/Sample/icon.png?name=Folder1&size=16").Status);
+            var versioned = WebApp.Get("/Core/Scripts/_v8.1.0_/Core.js");
+            Assert.Equal(200, versioned.Status);
+            Assert.Contains("var $commands", versioned.Text);
+        }
+
+        [Fact]
+        public void DefaultPageRedirectsToTheDefaultEditorsPage()
+        {
+            var r = WebApp.Get("/default.aspx?tcm=1");
+            Assert.Equal(301, r.Status);
+            Assert.Equal("/Editors/Sample/Views/Default.aspx?tcm=1", r.Header("Location"));
+            Assert.Equal("/Editors/Sample/Views/Default.aspx", WebApp.Get("/").Header("Location"));
+        }
+
+        [Fact]
+        public void ErrorPageShowsTheErrorWithThemeVersionAndSupportLink()
+        {
+            var r = WebApp.Get("/Editors/Sample/item.aspx?type=tcm:77");
+            Assert.Contains("<h1 class=\"title\">No item editor is defined for item type &quot;tcm:77&quot;.</h1>", r.Text);
+            Assert.Contains("href=\"/Editors/Sample/Themes/Default/Styles/Editor.css\"", r.Text);
+            Assert.Contains("<a href=\"mailto:support@example.com\">Contact support</a> - version 8.1.0", r.Text);
+            Assert.Contains("ItemUrlRewriter", r.Text);
+        }
+
+        [Fact]
+        public void TridionPageBundlesItsEditorsScriptsAndStyles()
+        {
+            var page = WebApp.Get("/Editors/Sample/Views/Default.aspx");
+            Assert.Equal(200, page.Status);
+            Assert.DoesNotContain("TridionManager", page.Text);
+            var js = WebApp.Get("/Editors/Sample/Views/Default.aspx?mode=js").Text;
+            Assert.Contains("$config.CurrentEditor = \"Sample\";", js);
+            Assert.Contains("Sample.Commands.Refresh = function", js);
+            Assert.Contains("$commands.registerCommand(\"Refresh\", new Sample.Commands.Refresh);", js);
+            var css = WebApp.Get("/Editors/Sample/Views/Default.aspx?mode=css").Text;
+            Assert.True(css.IndexOf("/* Core styles */") < css.IndexOf("/* Sample editor theme */"));
+        }
+
+        [Fact]
+        public void ResourcesPageServesItsControlsResourcesAnd304()
+        {
+            var r = WebApp.Get("/Editors/Sample/Views/ListIFrame.aspx?mode=css");
+            Assert.StartsWith("text/css", r.Header("Content-Type"));
+            Assert.Contains("table.list { width: 100%; }", r.Text);
+            Assert.Equal(304, WebApp.Get("/Editors/Sample/Views/ListIFrame.aspx", "If-Modified-Since: " + DateTime.UtcNow.ToString("R")).Status);
+        }
+    }
+}

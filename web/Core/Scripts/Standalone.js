@@ -1,0 +1,2 @@
+// Standalone support: lets the core run outside the Web UI frame.
+Tridion.Standalone = true;

@@ -1,0 +1,3 @@
+// Sample editor script.
+Tridion.Type.registerNamespace("Sample.Commands");
+Sample.Commands.Refresh = function () { };

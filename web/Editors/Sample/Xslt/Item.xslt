@@ -1,0 +1,7 @@
+<?xml version="1.0" encoding="utf-8"?>
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:include href="Title.xslt" />
+  <xsl:template match="/">
+    <div class="item"><xsl:apply-templates select="*" /></div>
+  </xsl:template>
+</xsl:stylesheet>

@@ -1,0 +1,6 @@
+<?xml version="1.0" encoding="utf-8"?>
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:template match="*[@Title]">
+    <h1><xsl:value-of select="@Title" /></h1>
+  </xsl:template>
+</xsl:stylesheet>

@@ -1,2 +1,0 @@
-<%@ Page Language="C#" %>
-pong <%= Request.QueryString["q"] %> <%= Request.Form["f"] %> <%= Request.Cookies["c"] == null ? "" : Request.Cookies["c"].Value %>
