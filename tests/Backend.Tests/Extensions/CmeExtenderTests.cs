@@ -183,7 +183,7 @@ namespace Backend.Tests.Extensions
         {
             var extenders = ExtensionsHost.Model().Pipelines();
 
-            Assert.Equal("Tridion.Web.UI.DataExtenders.CMEExtender", extenders[2]);
+            Assert.Equal("CMEExtender,EchoExtender", extenders[2]);
             Assert.Equal(extenders[0], extenders[1]);
         }
     }

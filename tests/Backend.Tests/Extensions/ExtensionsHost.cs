@@ -203,7 +203,7 @@ namespace Backend.Tests.Extensions
 
         public object[] Pipelines()
         {
-            return new object[] { new Pipeline().Extensions[0].GetHashCode(), new Pipeline().Extensions[0].GetHashCode(), new Pipeline().Extensions[0].GetType().FullName };
+            return new object[] { new Pipeline().Extensions[0].GetHashCode(), new Pipeline().Extensions[0].GetHashCode(), string.Join(",", new Pipeline().Extensions.Select(e => e.GetType().Name)) };
         }
 
         public string[] Rights(string userName)

@@ -349,7 +349,7 @@ namespace Tridion.Web.UI.DataExtenders
                                     reader.MoveToAttribute(i);                                    
                                     if (reader.Name != "Managed" || reader.NamespaceURI != string.Empty)
                                     {
-                                        xWriter.WriteAttributeString(reader.Name, reader.NamespaceURI, reader.Value);
+                                        xWriter.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, reader.Value);
                                     }
                                 }
                                 reader.MoveToElement();
@@ -756,7 +756,7 @@ namespace Tridion.Web.UI.DataExtenders
             }
             catch (Exception e)
             {
-                throw new Exception(Tridion_Web_UI_DataExtenders_Strings.UnableToCreateMMTypeIcon + Environment.NewLine + e.Message, e.InnerException);
+                throw new Exception(Tridion_Web_UI_DataExtenders_Strings.UnableToCreateMMTypeIcon + Environment.NewLine + e.Message, e);
             }
         }
 
@@ -849,7 +849,7 @@ namespace Tridion.Web.UI.DataExtenders
             }
             catch (Exception e)
             {
-                throw new Exception(Tridion_Web_UI_DataExtenders_Strings.UnableToCreateMMTypeIcon + Environment.NewLine + e.Message, e.InnerException);
+                throw new Exception(Tridion_Web_UI_DataExtenders_Strings.UnableToCreateMMTypeIcon + Environment.NewLine + e.Message, e);
             }
         }
 
@@ -1212,7 +1212,7 @@ namespace Tridion.Web.UI.DataExtenders
                                 }
                                 else
                                 {
-                                    xWriter.WriteAttributeString(reader.Name, reader.NamespaceURI, reader.Value);
+                                    xWriter.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, reader.Value);
                                 }
                             }
 
@@ -1471,7 +1471,8 @@ namespace Tridion.Web.UI.DataExtenders
                                     }
                                 }
 
-                                xWriter.WriteAttributeString(reader.Name, reader.NamespaceURI, reader.Value);
+                                if (reader.LocalName != "Icon" || reader.NamespaceURI != string.Empty)
+                                    xWriter.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, reader.Value);
                             }
 
                             reader.MoveToElement();

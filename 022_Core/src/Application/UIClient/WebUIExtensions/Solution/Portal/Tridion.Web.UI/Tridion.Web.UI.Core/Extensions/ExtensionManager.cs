@@ -861,8 +861,8 @@ namespace Tridion.Web.UI.Core.Extensibility
                 }
                 if (_dataExtenders == null)
                 {
-                    _dataExtenders = new List<DataExtender>();
                     XmlNodeList nl = ConfigurationManager.GetXmlNodeList("cfg:Configuration/cfg:*/cfg:*/edt:Configuration/edt:extensions/ext:dataextenders/ext:dataextender");
+                    _dataExtenders = new List<DataExtender>();
                     foreach (XmlNode node in nl)
                     {
                         string value = ((XmlElement)node).GetAttribute("type");
@@ -898,6 +898,7 @@ namespace Tridion.Web.UI.Core.Extensibility
                                 throw;
                         }
                     }
+                    lastModified = ConfigurationManager.LastModifiedTime;
                 }
                 dataExtenders = new List<DataExtender>(_dataExtenders);
             }
