@@ -56,8 +56,6 @@ namespace Tridion.Web.CMUtils
 					gOut.DrawImage(source, maxwidth / 2 - source.Width / 2, maxheight / 2 - source.Height / 2,
 											new Rectangle(0, 0, source.Width, source.Height), GraphicsUnit.Pixel);
 				}
-
-				thumbnail = source.GetThumbnailImage(source.Width, source.Height, getThumbnailImageAbort, IntPtr.Zero);
 			}
 
 			return thumbnail;
