@@ -32,6 +32,18 @@ namespace Backend.Tests.Web
         }
 
         [Fact]
+        public void CommunicatorRefusesInvocationsOfOtherHosts()
+        {
+            string token = WebApp.Send("POST", Service, "[]").Header("Set-Cookie").Split(';')[0].Split('=')[1];
+            // Basic credentials: Mono's HttpRequest has no LogonUserIdentity, the other way in
+            var r = WebApp.Send("POST", Service, "[{\"Url\":\"@example.com/x.svc/y\",\"HttpVerb\":\"POST\",\"Body\":\"\"}]",
+                "Content-Type: application/json", "Cookie: X-Tridion-Token=" + token, "X-Tridion-Token: " + token,
+                "Authorization: Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("alice:secret")));
+            Assert.Equal(200, r.Status);
+            Assert.Equal("[{\"Body\":\"{\\\"Message\\\":\\\"The invocation URL does not address the service host.\\\", \\\"StackTrace\\\":\\\"\\\"}\",\"JsonError\":true,\"StatusCode\":500}]", r.Text);
+        }
+
+        [Fact]
         public void UnsupportedBrowserIsRefusedOnPages()
         {
             var refused = WebApp.Get("/Editors/Sample/Views/Item.aspx?type=tcm:16", "User-Agent: Lynx/2.8");
