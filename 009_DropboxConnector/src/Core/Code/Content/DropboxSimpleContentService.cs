@@ -12,7 +12,6 @@ using Garletor.Connectors.DropboxContentService.Contracts.Content;
 using Garletor.Connectors.DropboxContentService.Contracts.Models;
 using Garletor.Connectors.Common.Contract.Configuration;
 using Garletor.Connectors.DropboxContentService.Contracts.Client;
-using Garletor.Connectors.ContentService.Features;
 using Garletor.Connectors.ContentService;
 
 namespace Garletor.Connectors.DropboxContentService.Content

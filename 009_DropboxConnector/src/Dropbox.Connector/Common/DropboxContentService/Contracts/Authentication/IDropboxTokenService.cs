@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Garletor.Connectors.Common.Contract.Authorization;
-using Garletor.Connectors.ContentService.Features;
 
 namespace Garletor.Connectors.DropboxContentService.Contracts.Authentication
 {

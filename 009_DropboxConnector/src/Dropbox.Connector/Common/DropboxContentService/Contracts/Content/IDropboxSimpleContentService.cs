@@ -1,0 +1,9 @@
+namespace Garletor.Connectors.DropboxContentService.Contracts.Content
+{
+	/// <summary>
+	/// Content service of the developer-token mode.
+	/// </summary>
+	public interface IDropboxSimpleContentService : IDropboxContentService
+	{
+	}
+}
