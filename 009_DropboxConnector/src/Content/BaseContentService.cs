@@ -254,7 +254,7 @@ namespace Garletor.Connectors.DropboxContentService.Content
                 if (!string.IsNullOrWhiteSpace(entry?.PathDisplay))
                 {
                     string[] splitParentIds = entry.PathDisplay.Split(new string[] { "/" }, StringSplitOptions.None);
-                    parentId = entry.PathDisplay.Replace(splitParentIds[splitParentIds.Length - 1], string.Empty);
+                    parentId = entry.PathDisplay.Substring(0, entry.PathDisplay.Length - splitParentIds[splitParentIds.Length - 1].Length);
                 }
                 return new ConnectedFolder(entry?.Name)
                 {
@@ -299,7 +299,7 @@ namespace Garletor.Connectors.DropboxContentService.Content
                     if (!string.IsNullOrWhiteSpace(entry?.PathDisplay))
                     {
                         string[] splitParentIds = entry.PathDisplay.Split(new string[] { "/" }, StringSplitOptions.None);
-                        parentId = entry.PathDisplay.Replace(splitParentIds[splitParentIds.Length - 1], string.Empty);
+                        parentId = entry.PathDisplay.Substring(0, entry.PathDisplay.Length - splitParentIds[splitParentIds.Length - 1].Length);
                     }
                     results.Add(new ConnectedFolder(entry?.Name)
                     {
@@ -328,9 +328,9 @@ namespace Garletor.Connectors.DropboxContentService.Content
         {
             Uri uri = new Uri(dropboxMetadataBaseUrl);
             string[] segments = uri.Host.Split('.');
-            segments[0] = "content";
+            if (uri.HostNameType == UriHostNameType.Dns) segments[0] = "content";
             string host = string.Join(".", segments);
-            string dropboxContentBaseUrl = string.Format("{0}://{1}{2}", uri.Scheme, host, uri.LocalPath);
+            string dropboxContentBaseUrl = string.Format("{0}://{1}{2}", uri.Scheme, uri.IsDefaultPort ? host : host + ":" + uri.Port, uri.LocalPath);
 
             return dropboxContentBaseUrl;
         }

@@ -218,12 +218,18 @@ namespace Garletor.Connectors.DropboxContentService.Context
 					var connectedFileSystemEntries = await contentService.GetContentInfoList(AuthenticationEntity.Token, connectedIdentity, cancellationToken).ConfigureAwait(false);
 					foreach (var item in connectedFileSystemEntries)
 					{
+						string itemName = item.FullName;
+						if (item is ConnectedFile file && CheckIfNativeFile(file.FullName))
+						{
+							string fileExtension = file.FullName.Substring(file.FullName.LastIndexOf("."));
+							itemName = file.FullName.Replace(fileExtension, ExtensionMap.Extensions[fileExtension]);
+						}
 						var newDecodedItem = ConnectedSystemIdentityHelper.Encode(
 							new ConnectedSystemIdentity
 							{
 								Id = item.Id,
 								ParentId = item.ParentId,
-								Name = item.FullName,
+								Name = itemName,
 								Context = item.FullName
 							}
 						); ;

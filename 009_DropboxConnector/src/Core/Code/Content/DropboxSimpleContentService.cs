@@ -62,6 +62,7 @@ namespace Garletor.Connectors.DropboxContentService.Content
 			{
 				AccessToken = authToken.AccessToken,
 				CreationDate = authToken.CreationDate,
+				ExpiryDate = authToken.ExpiryDate,
 				Scope = authToken.Scope,
 				TokenType = authToken.TokenType,
 			};
