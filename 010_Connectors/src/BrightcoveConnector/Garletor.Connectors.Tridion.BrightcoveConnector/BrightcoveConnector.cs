@@ -8,7 +8,6 @@ using Tridion.ConnectorFramework.Contracts;
 using Tridion.ConnectorFramework.Contracts.Content.Capabilities;
 using Tridion.ConnectorFramework.Contracts.Exception;
 using Tridion.ConnectorFramework.Contracts.Logging;
-using Tridion.ConnectorFramework.Contracts.Scheduler;
 
 namespace Garletor.Connectors.Tridion.BrightcoveConnector
 {

@@ -66,7 +66,7 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Services
 			BinaryReferenceInfo referenceInfo = this.DecodeBinaryReferenceType(binaryReference);
 			switch (referenceInfo.EntityType)
 			{
-				case nameof(EntityType.Icon):
+				case nameof(DownloadContextType.Icon):
 					int biggestDimension = maxWidth != 0 ? maxWidth : maxHeight;
 					var iconFileName = GetIconFileName(binaryReference.Id, biggestDimension);
 					var iconFileStream = new System.IO.FileStream(iconFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
@@ -74,7 +74,7 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Services
 					returnBinary.ContentLength = (int)new FileInfo(iconFileName).Length;
 					returnBinary.ContentType = referenceInfo.ContentType;
 					break;
-				case nameof(EntityType.Thumbnail):
+				case nameof(DownloadContextType.Thumbnail):
 					var entityIdentity = new EntityIdentity(binaryReference.Id, StructureType.Bundle);
 
 					var binaryStream = await this.context.Download(entityIdentity, DownloadContextType.Thumbnail, new System.Threading.CancellationToken()).ConfigureAwait(false);
@@ -144,9 +144,9 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Services
 		private BinaryReferenceInfo DecodeBinaryReferenceType(IBinaryReference binaryReference)
 		{
 			BinaryReferenceInfo result = null;
-			if (binaryReference.Type == nameof(EntityType.Icon))
+			if (binaryReference.Type == nameof(DownloadContextType.Icon))
 			{
-				result = new BinaryReferenceInfo { EntityType = nameof(EntityType.Icon), ContentType = "image/jpg" };
+				result = new BinaryReferenceInfo { EntityType = nameof(DownloadContextType.Icon), ContentType = "image/jpg" };
 			}
 			else
 			{

@@ -5,7 +5,6 @@ using Garletor.Connectors.Common.Contract.Configuration;
 using Garletor.Connectors.ContentService.Contract;
 using Garletor.Connectors.Tridion.BrightcoveConnector.Configuration;
 using Garletor.Connectors.Tridion.BrightcoveConnector.Entities;
-using Garletor.Connectors.Tridion.BrightcoveConnector.Extensions;
 using System;
 using System.Collections.Generic;
 using System.IO;
