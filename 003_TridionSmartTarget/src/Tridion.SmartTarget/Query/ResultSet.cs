@@ -9,6 +9,8 @@ using Tridion.SmartTarget.Utils;
 using Tridion.ContentDelivery.AmbientData;
 using Garletor.Web.Experience.Logging;
 using Tridion.SmartTarget.Analytics;
+using ExperimentDimensions = Tridion.SmartTarget.Analytics.ExperimentDimensions;
+using TcmUri = Tridion.SmartTarget.Utils.TcmUri;
 
 namespace Tridion.SmartTarget.Query
 {

@@ -15,6 +15,21 @@ namespace Garletor.Web.Experience.Client.Proxies.Query
         REGION,
         SECOND_ID,
         EXPERIMENT_DATE,
-        USER_DATE
+        USER_DATE,
+
+        // The names the query builder uses, each on its wire name above
+        Attribute = ATTRIBUTE,
+        CategoryCondition = CUSTOM_LOCATION,
+        ExperimentDate = EXPERIMENT_DATE,
+        Location = HIERARCHICAL_LOCATION,
+        Page = PAGE,
+        Publication = PUBLICATION,
+        Scope = REGION,
+        SecondId = SECOND_ID,
+        SingleValueSearch = SEARCH_TERM,
+        TaxonomyKeyword = KEYWORD,
+        UrlParameter = CUSTOM_PARAMETER,
+        UserDate = USER_DATE,
+        WebTrackingPageView = PAGE_VIEW
     }
 }

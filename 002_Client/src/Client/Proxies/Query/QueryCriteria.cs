@@ -20,9 +20,9 @@ namespace Garletor.Web.Experience.Client.Proxies.Query
             writer.WritePropertyName(("Negated").ToCamelCase());
             writer.WriteValue(Negated);
             writer.WritePropertyName(("Operation").ToCamelCase());
-            writer.WriteValue(Operation.ToString().ToUpperInvariant());
+            writer.WriteValue(Operation.ToWireName());
             writer.WritePropertyName(("Type").ToCamelCase());
-            writer.WriteValue(Type.ToString().ToUpperInvariant());
+            writer.WriteValue(Type.ToWireName());
             writer.WritePropertyName(("Values").ToCamelCase());
             writer.WriteStartArray();
             foreach (object value in Values)

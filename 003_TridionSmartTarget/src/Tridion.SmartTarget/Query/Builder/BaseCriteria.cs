@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Garletor.Web.Experience.Client.Proxies.Query;
 
 namespace Tridion.SmartTarget.Query.Builder
@@ -33,6 +34,11 @@ namespace Tridion.SmartTarget.Query.Builder
             if (values == null) return;
 
             _values.AddRange(values);
+        }
+
+        protected static bool ListsAreEqual<T>(IEnumerable<T> first, IEnumerable<T> second)
+        {
+            return ReferenceEquals(first, second) || (first != null && second != null && first.SequenceEqual(second));
         }
     }
 }
