@@ -373,7 +373,7 @@ namespace Tridion.SmartTarget.Query.Builder
                     HandleLocation(nameValue.Value);
                     return;
                 case FH_PAGEVIEW_PARAMETER:
-                    AddCriteria(new PageviewCriteria((PageViewOperator)Enum.Parse(typeof(PageViewOperator), nameValue.Value)));
+                    AddCriteria(new PageviewCriteria((PageViewOperator)Enum.Parse(typeof(PageViewOperator), nameValue.Value, true)));
                     return;
                 case FH_SECONDID_PARAMETER:
                     AddCriteria(new SecondIdCriteria(nameValue.Value));
@@ -438,6 +438,7 @@ namespace Tridion.SmartTarget.Query.Builder
                     return;
                 }
                 AddCriteria(new HierarchicalLocationCriteria(new TcmUri(publicationUri), categoryIds, LocationOperator.Contains));
+                return;
             }
             regex = new Regex(CUSTOM_HIERARCHICAL_ATTRIBUTE_PATTERN);
             if (regex.IsMatch(locationFragment))
@@ -466,7 +467,7 @@ namespace Tridion.SmartTarget.Query.Builder
                         values = values.Substring(1, values.Length - 2);
                         if (locationFragment.Contains("="))
                         {
-                            AddCriteria(new AttributeCriteria(key, ValueToList(values, ';'), MultiValueOperator.AllExclusive, negate));
+                            AddCriteria(new AttributeCriteria(key, ValueToList(values, ','), MultiValueOperator.AllExclusive, negate));
                         }
                         else if (locationFragment.Contains("<"))
                         {
@@ -490,7 +491,7 @@ namespace Tridion.SmartTarget.Query.Builder
                     }
                     else
                     {
-                        IEnumerable<string> valuesList = ValueToList(values, ';');
+                        string valuesList = ParamHelper.Unescape(values);
                         if (locationFragment.Contains("="))
                         {
                             AddCriteria(new AttributeCriteria(key, valuesList, SingleValueOperator.Equals, negate));
@@ -593,7 +594,7 @@ namespace Tridion.SmartTarget.Query.Builder
             };
             for (int i = 1; i < split.Length; i++)
             {
-                nameValue.Value += ParamHelper.Unescape(ParamHelper.UrlDecode(split[i]));
+                nameValue.Value += (i > 1 ? "=" : "") + ParamHelper.Unescape(ParamHelper.UrlDecode(split[i]));
             }
             return nameValue;
         }

@@ -35,8 +35,8 @@ namespace Tridion.SmartTarget.Query.Builder
         {
             Check.NotNull(componentUri, nameof(componentUri));
             Check.NotNull(templateUri, nameof(templateUri));
-            Check.IsItemType(componentUri, nameof(componentUri), ItemType.Component);
-            Check.IsItemType(templateUri, nameof(templateUri), ItemType.ComponentTemplate);
+            Check.IsItemType(componentUri, nameof(componentUri), (int)ItemType.Component);
+            Check.IsItemType(templateUri, nameof(templateUri), (int)ItemType.ComponentTemplate);
             AddValue(ParamHelper.CombineUri((string)componentUri, (string)templateUri, true));
         }
 

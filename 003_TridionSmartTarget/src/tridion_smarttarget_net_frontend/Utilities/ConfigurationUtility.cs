@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -58,7 +59,7 @@ namespace Tridion.SmartTarget.Utils
             EnsureConfigurationLoaded();
             if (xpath.LastIndexOf("@", System.StringComparison.Ordinal) > xpath.LastIndexOf("/", System.StringComparison.Ordinal))
             {
-                var element = _configuration.XPathEvaluate(xpath) as XAttribute;
+                var element = ((System.Collections.IEnumerable)_configuration.XPathEvaluate(xpath)).OfType<XAttribute>().FirstOrDefault();
                 if (element == null || string.IsNullOrWhiteSpace(element.Value))
                 {
                     return defaultValue;

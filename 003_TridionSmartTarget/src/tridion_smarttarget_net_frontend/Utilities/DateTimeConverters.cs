@@ -43,7 +43,7 @@ namespace Tridion.SmartTarget.Utils
 		/// <returns></returns>
 		public static string DateToIso8601(DateTime dateTime)
 		{
-			return dateTime.ToString(Iso8601Format);
+			return dateTime.ToString(Iso8601Format, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace Tridion.SmartTarget.Utils
 		/// </summary>
 		public static string DateToExtendedIso8601(DateTimeOffset dateTime)
 		{
-			return dateTime.ToString(Iso8601ExtendedFormat);
+			return dateTime.ToString(Iso8601ExtendedFormat, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
@@ -74,7 +74,7 @@ namespace Tridion.SmartTarget.Utils
 
         public static string ToCookieExpiration(DateTime dateTime)
         {
-            return dateTime.ToUniversalTime().ToString(CookieExpirationFormat);
+            return dateTime.ToUniversalTime().ToString(CookieExpirationFormat, CultureInfo.InvariantCulture);
         }
 	}
 }

@@ -28,7 +28,7 @@ namespace Tridion.SmartTarget.Query.Builder
 
         public override Operation Operation
         {
-            get { return Operation.Equal; }
+            get { return Operation.Equals; }
         }
 
         public override IReadOnlyList<object> Values

@@ -12,7 +12,7 @@ namespace Tridion.SmartTarget.Query.Builder
     {
         public override string Name
         {
-            get { return "fh_view"; }
+            get { return "fh_pageview"; }
         }
 
         public override CriteriaType Type

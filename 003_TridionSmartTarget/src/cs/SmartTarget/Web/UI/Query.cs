@@ -103,6 +103,7 @@ namespace Tridion.SmartTarget.Web.UI
             Search searchControl = Controls.OfType<Search>().FirstOrDefault();
             if (searchControl != null)
             {
+                searchControl.Type = SearchType.Keyword.ToString();
                 searchControl.Value = searchTerms;
                 return true;
             }
