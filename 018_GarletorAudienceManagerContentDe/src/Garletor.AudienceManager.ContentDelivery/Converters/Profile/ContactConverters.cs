@@ -25,7 +25,7 @@ namespace Garletor.AudienceManager.ContentDelivery.Converters.Profile
             };
         }
 
-        public static ProxyProfile.Contact ApiToOData(Contact contact)
+        public static ProxyProfile.Contact ApiToOData(this Contact contact)
         {
             return new ProxyProfile.Contact
             {

@@ -12,13 +12,13 @@ namespace Tridion.OutboundEmail.ContentDelivery.Converters.Segmentation
         {
             return new KeywordFilters(tridionFilters.Values.Select(KeywordFilterConverters.TridionToGarletor))
             {
-                KeywordsOperator = tridionFilters.Operator
+                KeywordsOperator = (global::Garletor.AudienceManager.ContentDelivery.Segmentation.KeywordsOperator)tridionFilters.Operator
             };
         }
 
         public static ContentDelivery.Segmentation.KeywordFilters GarletorToTridion(KeywordFilters garletorFilters)
         {
-            return new ContentDelivery.Segmentation.KeywordFilters(garletorFilters.ToDictionary(key => key.KeywordId.GarletorToTridion(), KeywordFilterConverters.GarletorToTridion), garletorFilters.KeywordsOperator);
+            return new ContentDelivery.Segmentation.KeywordFilters(garletorFilters.ToDictionary(key => key.KeywordId.GarletorToTridion(), KeywordFilterConverters.GarletorToTridion), (global::Tridion.OutboundEmail.ContentDelivery.Segmentation.KeywordOperator)garletorFilters.KeywordsOperator);
         }
     }
 }

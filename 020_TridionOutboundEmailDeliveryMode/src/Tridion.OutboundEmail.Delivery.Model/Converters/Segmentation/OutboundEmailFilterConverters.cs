@@ -10,9 +10,9 @@ namespace Tridion.OutboundEmail.ContentDelivery.Converters.Segmentation
         {
             return new OutboundEmailFilter
             {
-                BounceStatus = tridionFilter.BounceStatus,
-                SubscribeStatus = tridionFilter.SubscribeStatus,
-                EmailType = tridionFilter.EmailType,
+                BounceStatus = (global::Garletor.AudienceManager.ContentDelivery.Segmentation.BounceStatus)tridionFilter.BounceStatus,
+                SubscribeStatus = (global::Garletor.AudienceManager.ContentDelivery.Segmentation.SubscribeStatus)tridionFilter.SubscribeStatus,
+                EmailType = (global::Garletor.AudienceManager.ContentDelivery.Segmentation.EmailType)tridionFilter.EmailType,
                 EmailAddress = tridionFilter.EmailAddress
             };
         }
@@ -21,9 +21,9 @@ namespace Tridion.OutboundEmail.ContentDelivery.Converters.Segmentation
         {
             return new ContentDelivery.Segmentation.OutboundEmailFilter
             {
-                BounceStatus = garletorFilter.BounceStatus,
-                SubscribeStatus = garletorFilter.SubscribeStatus,
-                EmailType = garletorFilter.EmailType,
+                BounceStatus = (global::Tridion.OutboundEmail.ContentDelivery.Segmentation.BounceStatus)garletorFilter.BounceStatus,
+                SubscribeStatus = (global::Tridion.OutboundEmail.ContentDelivery.Segmentation.SubscribeStatus)garletorFilter.SubscribeStatus,
+                EmailType = (global::Tridion.OutboundEmail.ContentDelivery.Segmentation.EmailType)garletorFilter.EmailType,
                 EmailAddress = garletorFilter.EmailAddress
             };
         }

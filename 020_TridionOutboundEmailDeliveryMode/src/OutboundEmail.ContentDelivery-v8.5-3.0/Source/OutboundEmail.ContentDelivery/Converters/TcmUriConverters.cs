@@ -5,16 +5,16 @@ namespace Tridion.OutboundEmail.ContentDelivery.Converters
     /// <summary>
     /// This class converters <see cref="GarletorUri" /> instances to <see cref="TridionUri" /> instances and vice versa.
     /// </summary>
-    internal class TcmUriConverters
+    internal static class TcmUriConverters
     {
         /// <summary>
         /// Convert an instance of the tridion uri class to the OE uri class.
         /// </summary>
         /// <param name="tridionUri">An instance of the Tridion uri class.</param>
         /// <returns>An instance of the OE Tcm uri class.</returns>
-        public static GarletorUri TridionToGarletor(TridionUri tridionUri)
+        public static GarletorUri TridionToGarletor(this TridionUri tridionUri)
         {
-            return new GarletorUri(tridionUri.PublicationId, tridionUri.ItemId, tridionUri.ItemType);
+            return new GarletorUri(tridionUri.PublicationId, tridionUri.ItemId, (int)tridionUri.ItemType);
         }
 
         /// <summary>
@@ -22,9 +22,9 @@ namespace Tridion.OutboundEmail.ContentDelivery.Converters
         /// </summary>
         /// <param name="garletorUri">An instance of the OE Tcm uri class.</param>
         /// <returns>An instance of the Tridion uri class.</returns>
-        public static TridionUri GarletorToTridion(GarletorUri garletorUri)
+        public static TridionUri GarletorToTridion(this GarletorUri garletorUri)
         {
-            return new TridionUri(garletorUri.PublicationId, garletorUri.ItemId, garletorUri.ItemType);
+            return new TridionUri(garletorUri.PublicationId, garletorUri.ItemId, (int)garletorUri.ItemType);
         }
     }
 }

@@ -203,7 +203,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
             {
                 try
                 {
-                    return _wrappedContact.BounceStatus;
+                    return (global::Tridion.OutboundEmail.ContentDelivery.BounceStatus)_wrappedContact.BounceStatus;
                 }
                 catch (System.Exception ex)
                 {
@@ -215,7 +215,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
             {
                 try
                 {
-                    _wrappedContact.BounceStatus= value;
+                    _wrappedContact.BounceStatus= (global::Garletor.AudienceManager.ContentDelivery.Profile.BounceStatus)value;
                 }
                 catch (System.Exception ex)
                 {
@@ -275,7 +275,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
             {
                 try
                 {
-                    return _wrappedContact.EmailType;
+                    return (global::Tridion.OutboundEmail.ContentDelivery.EmailTypes)_wrappedContact.EmailType;
                 }
                 catch (System.Exception ex)
                 {
@@ -287,7 +287,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
             {
                 try
                 {
-                    _wrappedContact.EmailType = value;
+                    _wrappedContact.EmailType = (global::Garletor.AudienceManager.ContentDelivery.Profile.EmailType)value;
                 }
                 catch (System.Exception ex)
                 {
@@ -347,7 +347,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
             {
                 try
                 {
-                    return _wrappedContact.SubscribeStatus;
+                    return (global::Tridion.OutboundEmail.ContentDelivery.SubscriptionStatus)_wrappedContact.SubscribeStatus;
                 }
                 catch (System.Exception ex)
                 {
@@ -359,7 +359,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
             {
                 try
                 {
-                    _wrappedContact.SubscribeStatus = value;
+                    _wrappedContact.SubscribeStatus = (global::Garletor.AudienceManager.ContentDelivery.Profile.SubscribeStatus)value;
                 }
                 catch (System.Exception ex)
                 {

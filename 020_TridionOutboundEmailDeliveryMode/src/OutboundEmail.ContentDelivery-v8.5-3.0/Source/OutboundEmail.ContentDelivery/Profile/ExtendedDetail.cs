@@ -24,7 +24,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
         {
             get
             {
-                return _wrappedDetail.ExtendedDetailType;
+                return (global::Tridion.OutboundEmail.ContentDelivery.Profile.DetailType)_wrappedDetail.ExtendedDetailType;
             }
         }
 

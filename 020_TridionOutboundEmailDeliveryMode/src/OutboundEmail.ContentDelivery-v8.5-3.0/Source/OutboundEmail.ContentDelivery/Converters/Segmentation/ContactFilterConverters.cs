@@ -18,7 +18,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Converters.Segmentation
             return new GarletorContactFilter()
                 {
                     Id = tridionFilter.Id,
-                    ContactEnabled = tridionFilter.ContactEnabled,
+                    ContactEnabled = (global::Garletor.AudienceManager.ContentDelivery.Segmentation.ContactEnabled)tridionFilter.ContactEnabled,
                     IncludedFilter = TcmUriConverters.TridionToGarletor(tridionFilter.IncludedFilterId),
                     OutboundEmailFilter = OutboundEmailFilterConverters.TridionToGarletor(tridionFilter.OutboundEmail),
                     KeywordFilters = KeywordFiltersConverters.TridionToGarletor(tridionFilter.Keywords),
@@ -36,7 +36,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Converters.Segmentation
         {
             return new TridionContactFilter(
                 garletorFilter.Id,
-                garletorFilter.ContactEnabled,
+                (global::Tridion.OutboundEmail.ContentDelivery.Segmentation.ContactEnabled)garletorFilter.ContactEnabled,
                 TcmUriConverters.GarletorToTridion(garletorFilter.IncludedFilter))
                 {
                     Keywords = KeywordFiltersConverters.GarletorToTridion(garletorFilter.KeywordFilters),

@@ -20,7 +20,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Converters.Segmentation
                 Id = tridionFilter.OrderingId,
                 FieldName = tridionFilter.FieldName,
                 FieldValue = tridionFilter.FieldValue,
-                OperatorType = tridionFilter.Operator,
+                OperatorType = (global::Garletor.AudienceManager.ContentDelivery.Segmentation.OperatorType)tridionFilter.Operator,
             };
         }
 
@@ -35,7 +35,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Converters.Segmentation
                 garletorFilter.Id,
                 garletorFilter.FieldName,
                 garletorFilter.FieldValue,
-                garletorFilter.OperatorType);
+                (global::Tridion.OutboundEmail.ContentDelivery.Segmentation.OperatorType)garletorFilter.OperatorType);
         }
     }
 }
