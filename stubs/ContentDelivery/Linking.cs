@@ -41,9 +41,12 @@ namespace Garletor.Web.Delivery.Linking
 
         internal static ILink Resolve(int publicationId, string itemUri)
         {
-            var item = PublishedItem.Find(i => string.Equals(i.Id, itemUri, StringComparison.OrdinalIgnoreCase));
+            var item = PublishedItem.Find(i => string.Equals(Normal(i.Id), Normal(itemUri), StringComparison.OrdinalIgnoreCase));
             return new Link { Url = item?.Url };
         }
+
+        // tcm:p-i and tcm:p-i-16 name the same component.
+        private static string Normal(string uri) => uri != null && uri.EndsWith("-16") && uri.Split('-').Length == 3 ? uri.Substring(0, uri.Length - 3) : uri;
     }
 
     public class PageLink

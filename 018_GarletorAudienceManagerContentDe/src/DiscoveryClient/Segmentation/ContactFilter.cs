@@ -62,7 +62,7 @@ namespace Garletor.AudienceManager.ContentDelivery.Segmentation
                            Id = Id,
                            ContactEnabled = ContactEnabled,
                            IncludedFilter = IncludedFilter,
-                           OutboundEmailFilter = OutboundEmailFilter.CloneFilter(),
+                           OutboundEmailFilter = OutboundEmailFilter?.CloneFilter(),
                            KeywordFilters = KeywordFilters.CloneFilters(),
                            ExtendedDetailFilters = ExtendedDetailFilters.CloneFilters()
                        };

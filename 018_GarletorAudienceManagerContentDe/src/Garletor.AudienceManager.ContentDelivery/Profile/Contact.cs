@@ -185,7 +185,7 @@ namespace Garletor.AudienceManager.ContentDelivery.Profile
 		{
 			foreach (ExtendedDetail detailWithoutValue in ExtendedDetails.Where(detail => !detail.Nullable && !detail.HasValue))
 			{
-				throw new InvalidContactDataException(string.Format(CultureInfo.InvariantCulture, detailWithoutValue.Label));
+				throw new InvalidContactDataException(string.Format(CultureInfo.InvariantCulture, Properties.Resources.ErrMandatoryDetailNotFilled, detailWithoutValue.Label));
 			}
 		}
 		/// <summary>

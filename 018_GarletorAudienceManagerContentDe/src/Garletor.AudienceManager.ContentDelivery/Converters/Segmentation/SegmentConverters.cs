@@ -24,7 +24,7 @@ namespace Garletor.AudienceManager.ContentDelivery.Converters.Segmentation
         {
             return new ProxySegmentation.Segment
             {
-                Id = segment.ToString(),
+                Id = segment.Id.ToString(),
                 Title = segment.Title,
                 Description = segment.Description,
                 CreationDate = segment.CreationDate,

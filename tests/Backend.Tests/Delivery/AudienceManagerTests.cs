@@ -1,0 +1,134 @@
+using System;
+using System.Linq;
+using Garletor.AudienceManager.ContentDelivery;
+using Garletor.AudienceManager.ContentDelivery.Exceptions;
+using Garletor.AudienceManager.ContentDelivery.Profile;
+using Garletor.AudienceManager.ContentDelivery.Segmentation;
+using Garletor.Web.Delivery.ServicesCore.ClaimStore;
+using Xunit;
+using AmTracking = Garletor.AudienceManager.ContentDelivery.Tracking.Tracking;
+
+namespace Backend.Tests.Delivery
+{
+    /// <summary>Jobs D1-D4 through the 018 API, against the Discovery and Audience Manager stand-ins.</summary>
+    [Collection("AudienceManager")]
+    public class AudienceManagerTests
+    {
+        public AudienceManagerTests()
+        {
+            Assert.NotNull(AudienceManagerHost.Server);
+        }
+
+        private static Contact NewContact(string email, string name)
+        {
+            var contact = new Contact();
+            contact.ExtendedDetails.EmailAddress = email;
+            contact.ExtendedDetails["NAME"].StringValue = name;
+            return contact;
+        }
+
+        [Fact]
+        public void ContactIsCreatedReadUpdatedAndIdentified()
+        {
+            var contact = NewContact("bob@example.org", "Bob");
+            contact.ExtendedDetails["AGE"].SetValueFromString("42");
+            contact.Save(null);
+            Assert.True(contact.InternalId.ItemId > 1);
+
+            var read = Contact.FromInternalId(contact.InternalId);
+            Assert.Equal("Bob", read.ExtendedDetails["NAME"].StringValue);
+            Assert.Equal(42, read.ExtendedDetails["AGE"].IntegerValue);
+            read.ExtendedDetails["NAME"].StringValue = "Robert";
+            read.Save(null);
+
+            var found = Contact.FromIdentificationKeys(new[] { "BOB@example.org" });
+            Assert.Equal(contact.InternalId.ItemId, found.InternalId.ItemId);
+            Assert.Equal("Robert", found.ExtendedDetails["NAME"].StringValue);
+
+            found.IdentifyAsCurrentVisitor();
+            Assert.Equal(found.InternalId.ToString(), AmbientDataContext.CurrentClaimStore.Get<string>(new Uri("taf:claim:tracking:internalcontactid")));
+        }
+
+        [Fact]
+        public void ContactErrorsAreTyped()
+        {
+            Assert.Throws<ContactAlreadyExistsException>(() => NewContact("ann@example.org", "Other Ann").Save(null));
+            Assert.Throws<ContactDoesNotExistException>(() => Contact.FromIdentificationKeys(new[] { "nobody@example.org" }));
+            Assert.Throws<ContactDoesNotExistException>(() => Contact.FromInternalId(new TcmUri(0, 999, ItemType.Contact)));
+
+            var fromMail = Contact.FromEmailQueryString("1.7");
+            Assert.Equal("ann@example.org", fromMail.ExtendedDetails.EmailAddress);
+            Assert.Equal("tcm:5-7-196609", fromMail.MailingUri.ToString());
+        }
+
+        [Fact]
+        public void MissingMandatoryDetailIsReportedWithItsMessage()
+        {
+            var contact = new Contact();
+            var ex = Assert.Throws<InvalidContactDataException>(() => contact.Save(null));
+            Assert.Equal("The mandatory extended detail 'Email' has no value.", ex.Message);
+        }
+
+        [Fact]
+        public void SegmentsAreListedFoundAndGivenForAContact()
+        {
+            Segment.ClearCache();
+            var segments = Segment.GetSegments();
+            Assert.Equal(2, segments.Count);
+            var readers = Segment.FromId(new TcmUri("tcm:5-11-198656"));
+            Assert.Equal("Readers", readers.Title);
+            Assert.Equal("NAME", readers.ContactFilter.ExtendedDetailFilters.Single().FieldName);
+            Assert.True(Segment.Exists(new TcmUri("tcm:5-12-198656")));
+            Assert.False(Segment.Exists(new TcmUri("tcm:5-13-198656")));
+            Assert.Throws<SegmentDoesNotExistException>(() => Segment.FromId(new TcmUri("tcm:5-13-198656")));
+            Assert.Throws<ArgumentException>(() => Segment.FromId(new TcmUri("tcm:5-11-64")));
+
+            var forAnn = Segment.GetSegmentsForContact(Contact.FromInternalId(new TcmUri(0, 1, ItemType.Contact)));
+            Assert.Equal(new[] { "Readers" }, forAnn.Values.Select(s => s.Title));
+
+            var structure = ExtendedDetails.GetExtendedDetailsFromCache();
+            Assert.Equal(new[] { "EMAIL" }, structure.IdentificationFields.Select(d => d.FieldName));
+            Assert.Equal("EMAIL", structure.UniqueIndexName);
+        }
+
+        [Fact]
+        public void SegmentWithoutOutboundEmailFilterIsFound()
+        {
+            Segment.ClearCache();
+            Assert.Equal("Everyone", Segment.FromId(new TcmUri("tcm:5-12-198656")).Title);
+        }
+
+        [Fact]
+        public void PasswordIsDigestedAndChecked()
+        {
+            var digest = Digests.DigestPassword("s3cret");
+            Assert.NotEqual(digest, Digests.DigestPassword("s3cret"));
+            Assert.True(Digests.CheckPassword("s3cret", digest));
+            Assert.False(Digests.CheckPassword("S3cret", digest));
+            Assert.False(Digests.CheckPassword("s3cret", "not a digest"));
+        }
+
+        [Fact]
+        public void TrackingRecordsTheActionAndGivesTheRedirect()
+        {
+            var server = AudienceManagerHost.Server;
+            Assert.Equal("/images/open.gif", AmTracking.TrackOpen("1.7"));
+            Assert.Equal("http://shop.example.org/offer", AmTracking.TrackLink("1.7.1"));
+            Assert.Equal("/offers/index.html", AmTracking.TrackLink("1.7.2"));
+            lock (server.TrackedActions)
+            {
+                Assert.Contains(server.TrackedActions, a => a.Action == 0 && a.ContactId == 1 && a.MailingId == 7);
+                Assert.Contains(server.TrackedActions, a => a.Action == 1 && a.LinkId == 2);
+            }
+        }
+
+        [Fact]
+        public void TrackingFailuresRedirectToTheErrorPages()
+        {
+            Assert.Equal("/error/link.html?item=tcm%3a5-21-16", AmTracking.TrackLink("1.7.3"));
+            Assert.Equal("/error/binary.html?item=tcm%3a5-21-16", AmTracking.TrackBinary("1.7.3"));
+            Assert.Equal("/error/tracking.html", AmTracking.TrackLink("1.7.9"));
+            Assert.Equal("/error/tracking.html", AmTracking.TrackOpen("no parameter"));
+        }
+    }
+}
