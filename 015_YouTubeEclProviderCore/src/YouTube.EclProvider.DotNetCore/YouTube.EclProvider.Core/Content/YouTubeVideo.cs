@@ -153,7 +153,7 @@ namespace YouTubeEclProvider
 
 			if (!string.IsNullOrEmpty(duration))
 			{
-				return (int)System.Xml.XmlConvert.ToTimeSpan(duration).TotalMinutes;
+				return (int)System.Xml.XmlConvert.ToTimeSpan(duration).TotalMilliseconds;
 			}
 
 			return null;

@@ -14,5 +14,7 @@ namespace YouTubeEclProvider
 		int PageSize { get; set; }
 
 		bool? EnableTemplateCapability { get; set; }
+
+		string BaseUrl { get; set; }
 	}
 }
