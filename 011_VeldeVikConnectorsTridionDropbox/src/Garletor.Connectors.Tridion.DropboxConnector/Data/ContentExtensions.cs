@@ -33,7 +33,9 @@ namespace Garletor.Connectors.Tridion.DropboxConnector.Data
                 Type = nameof(DropboxFile)
             };
 
-            var parentFolderIdentity = connectedFile.ParentId.Equals("/", StringComparison.Ordinal)
+            // a listed entry carries its own path: its parent is the folder listed
+            var parentFolderIdentity = connectedFile.ParentId.Length > 1 && connectedFile.ParentId.StartsWith("/", StringComparison.Ordinal) ? parentIdentity
+                : connectedFile.ParentId.Equals("/", StringComparison.Ordinal)
                 ? RootEntity.CreateRootEntityIdentity(parentIdentity.NamespaceId, parentIdentity.LocaleId)
                 : new EntityIdentity(connectedFile.ParentId, StructureType.Container)
                 {
@@ -94,7 +96,8 @@ namespace Garletor.Connectors.Tridion.DropboxConnector.Data
                 Type = nameof(DropboxFolder)
             };
 
-            var parentFolderIdentity = connectedFolder.ParentId.Equals("/", StringComparison.Ordinal)
+            var parentFolderIdentity = connectedFolder.ParentId.Length > 1 && connectedFolder.ParentId.StartsWith("/", StringComparison.Ordinal) ? parentIdentity
+                : connectedFolder.ParentId.Equals("/", StringComparison.Ordinal)
                 ? RootEntity.CreateRootEntityIdentity(parentIdentity.NamespaceId, parentIdentity.LocaleId)
                 : new EntityIdentity(connectedFolder.ParentId, StructureType.Container)
                 {

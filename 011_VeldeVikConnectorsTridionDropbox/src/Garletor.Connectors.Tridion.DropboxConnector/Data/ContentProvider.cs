@@ -45,7 +45,7 @@ namespace Garletor.Connectors.Tridion.DropboxConnector.Data
                 bool auth = await context.IsAuthenticated(AuthenticationEntity.Token.AccessToken, cancellationToken)
                                .ConfigureAwait(false);
 
-                if (auth == false)
+                if (auth == false || !AuthenticationEntity.Token.IsValid())
                 {
                     var token = await context.RefreshToken(configuration.RefreshToken, cancellationToken).ConfigureAwait(false);
 

@@ -80,7 +80,7 @@ namespace Garletor.Connectors.Tridion.DropboxConnector.Services
 						else
 							binary.Stream = streamImage;
 						binary.ContentLength = (int)binary.Stream.Length;
-						binary.ContentType = info.ContentType;
+						binary.ContentType = "image/jpeg"; // get_thumbnail is asked for a JPEG
 					}
 
 					break;

@@ -24,7 +24,7 @@ namespace Garletor.Connectors.Tridion.DropboxConnector.Services
 
 		public async Task<IEntity> GetEntity(IEntityIdentity identity, IConnectorContext context = null)
 		{
-			this.logger.LogDebug(this.GetType().Name + ".GetEntity. Identity: " + identity.Id);
+			this.logger.LogDebug(this.GetType().Name + ".GetEntity. Identity: " + identity?.Id);
 			if (identity == null)
 				throw new ArgumentNullException(nameof(identity));
 
