@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Backend.Tests.Connectors;
 using Servers;
 using Tridion.ConnectorFramework.Connector.SDK;
 using Tridion.ConnectorFramework.Contracts;
 using Tridion.ConnectorFramework.Contracts.Capabilities;
 using Tridion.ConnectorFramework.Contracts.Exception;
-using Tridion.ConnectorFramework.Contracts.Logging;
-using Tridion.Remoting.Contracts;
 using Xunit;
 using YouTubeEclProvider;
 
@@ -19,42 +18,41 @@ namespace Backend.Tests.YouTube
     {
         private const string Channel = "UCuAXFkgsw1L7xaCfnd5JJOw";
         private readonly YouTubeServer server;
-        private readonly YouTubeEclProvider.YouTube connector = new YouTubeEclProvider.YouTube();
+        private readonly ConnectorTestHost host;
 
         public YouTubeConnectorTests()
         {
             server = YouTubeServer.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "YouTube", "videos.json"), "test-key");
-            var config = new Config { ApiKey = "test-key", BaseUrl = server.BaseUrl, Channels = new[] { Channel }, UpdatableChannels = new[] { Channel } };
-            connector.Initialize("youtube", config, new Logger(), new List<IConnectorManagerCapability>()).Wait();
-            connector.Start().Wait();
+            var config = new Dictionary<string, object> { ["ApiKey"] = "test-key", ["BaseUrl"] = server.BaseUrl, ["Channels"] = new[] { Channel }, ["UpdatableChannels"] = new[] { Channel } };
+            host = ConnectorTestHost.StartAsync<YouTubeEclProvider.YouTube>(config).Result;
         }
 
         public void Dispose()
         {
-            connector.Stop().Wait();
+            host.Dispose();
             server.Stop();
         }
 
-        private T Capability<T>(string name) where T : class, IConnectorCapability
+        private T Capability<T>() where T : class, IConnectorCapability
         {
-            return connector.GetCapability(name, "YouTubeVideo").Result as T;
+            return host.Capability<T>("YouTubeVideo").Result;
         }
 
-        private static EntityIdentity Video(string id)
+        private static IEntityIdentity Video(string id)
         {
-            return new EntityIdentity(id, StructureType.File) { NamespaceId = "youtube", Type = "YouTubeVideo" };
+            return ConnectorTestHost.Identity("YouTubeVideo", id, StructureType.File);
         }
 
         [Fact]
         public void GetEntity_ReturnsTheVideoUnderItsChannel()
         {
-            var video = (YouTubeVideo)Capability<IGetEntityCapability>("GetEntity").GetEntity(Video("dQw4w9WgXcQ")).Result;
+            var video = (YouTubeVideo)Capability<IGetEntityCapability>().GetEntity(Video("dQw4w9WgXcQ")).Result;
 
             Assert.Equal("Harbour lights at dusk", video.Title);
             Assert.Equal("A walk along the harbour as the lights come on.", video.Description);
             Assert.Equal(Channel, video.ParentIdentity.Id);
             Assert.Equal("YouTubeUser", video.ParentIdentity.Type);
-            Assert.Equal("youtube", video.ParentIdentity.NamespaceId);
+            Assert.Equal(ConnectorTestHost.NamespaceId, video.ParentIdentity.NamespaceId);
             Assert.Equal(new[] { "harbour", "evening", "walk" }, video.Tags);
             Assert.Equal(18000, video.Statistics.NumberOfLikes);
             Assert.Equal(1500000, video.Statistics.NumberOfPlays);
@@ -75,7 +73,7 @@ namespace Backend.Tests.YouTube
             fields.SetField("Description", "Now with a description.");
             fields.SetField("Tags", new List<string> { "rain", "slow" });
 
-            var video = (YouTubeVideo)Capability<IUpdateEntityCapability>("UpdateEntity").UpdateEntity(Video("shortclip01"), fields).Result;
+            var video = (YouTubeVideo)Capability<IUpdateEntityCapability>().UpdateEntity(Video("shortclip01"), fields).Result;
 
             Assert.Equal("Rain, slowed down", video.Title);
             Assert.Equal("Now with a description.", video.Description);
@@ -93,10 +91,10 @@ namespace Backend.Tests.YouTube
         [Fact]
         public void UnknownVideo_GetThrowsEntityNotFound_UpdateLogsTheError()
         {
-            var error = Assert.Throws<AggregateException>(() => Capability<IGetEntityCapability>("GetEntity").GetEntity(Video("nosuchvideo")).Wait());
+            var error = Assert.Throws<AggregateException>(() => Capability<IGetEntityCapability>().GetEntity(Video("nosuchvideo")).Wait());
             Assert.IsType<EntityNotFoundException>(error.InnerException);
 
-            var updated = Capability<IUpdateEntityCapability>("UpdateEntity").UpdateEntity(Video("nosuchvideo"), new NestedObject()).Result;
+            var updated = Capability<IUpdateEntityCapability>().UpdateEntity(Video("nosuchvideo"), new NestedObject()).Result;
 
             Assert.Null(updated);
             Assert.Contains("Video 'nosuchvideo' not found in YouTube.", File.ReadAllText(LogFile()));
@@ -105,29 +103,6 @@ namespace Backend.Tests.YouTube
         private static string LogFile()
         {
             return Path.Combine(Path.GetDirectoryName(typeof(YouTubeVideo).Assembly.Location), "YouTubeUpdateVideo.log");
-        }
-
-        private class Config : IYouTubeConfiguration, INarrowableValueObject
-        {
-            public string ApiKey { get; set; }
-            public string[] Channels { get; set; }
-            public string[] UpdatableChannels { get; set; }
-            public int PageSize { get; set; }
-            public bool? EnableTemplateCapability { get; set; }
-            public string BaseUrl { get; set; }
-            public T Narrow<T>() where T : IValueObject => (T)Narrow(typeof(T));
-            public object Narrow(Type type) => type.IsInstanceOfType(this) ? this : null;
-        }
-
-        private class Logger : IConnectorLogger
-        {
-            public ConnectorLogLevel Level => ConnectorLogLevel.Debug;
-            public void LogTrace(string message) { }
-            public void LogDebug(string message) { }
-            public void LogInfo(string message) { }
-            public void LogWarning(string message) { }
-            public void LogError(string message) { }
-            public void LogCritical(string message) { }
         }
     }
 }
