@@ -4,6 +4,7 @@
 //   ConnectorHost.exe <config.json> root
 //   ConnectorHost.exe <config.json> list [<EntityType> <Id>]          (no type/id: the root's list)
 //   ConnectorHost.exe <config.json> get <EntityType> <Id>
+//   ConnectorHost.exe <config.json> update <EntityType> <Id> <Field>=<text or JSON list> ...
 //   ConnectorHost.exe <config.json> search <text> [<EntityType> <Id>] (the search context; default the root)
 //   ConnectorHost.exe <config.json> download <BinaryType> <BinaryId> [<maxWidth> <maxHeight>] [<outFile>]
 //   ConnectorHost.exe <config.json> template <EntityType> <Id>
@@ -40,7 +41,7 @@ namespace ConnectorHost
             }
             if (list.Count < 2)
             {
-                Console.Error.WriteLine("usage: ConnectorHost.exe <config.json> root|list|get|search|download|template [args] [--connector <class>]");
+                Console.Error.WriteLine("usage: ConnectorHost.exe <config.json> root|list|get|update|search|download|template [args] [--connector <class>]");
                 return 2;
             }
             try
@@ -78,6 +79,13 @@ namespace ConnectorHost
                         return await (await connector.GetCapability<IListEntitiesCapability>(EntityType(0))).ListEntities(Identity(0), new PaginationData());
                     case "get":
                         return await (await connector.GetCapability<IGetEntityCapability>(EntityType(0))).GetEntity(Identity(0));
+                    case "update":
+                        var fields = new NestedObject();
+                        foreach (var field in a.Skip(2).Select(f => f.Split(new[] { '=' }, 2)))
+                        {
+                            fields.SetField(field[0], field[1].StartsWith("[") ? JArray.Parse(field[1]).ToObject<List<object>>() : (object)field[1]);
+                        }
+                        return await (await connector.GetCapability<IUpdateEntityCapability>(EntityType(0))).UpdateEntity(Identity(0), fields);
                     case "search":
                         var filter = new EntityFilter { SearchText = a[0], Context = Identity(1) };
                         return await (await connector.GetCapability<IQueryEntitiesCapability>()).QueryEntities(filter, new PaginationData());
