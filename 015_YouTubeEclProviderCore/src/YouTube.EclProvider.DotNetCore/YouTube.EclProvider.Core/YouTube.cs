@@ -39,6 +39,7 @@ namespace YouTubeEclProvider
 
 		protected override Task OnInitialize()
 		{
+			NameSpaceId = NamespaceId;
 			Logger.LogDebugMessage("Entered: OnInitialize");
 			config = this.Configuration as IYouTubeConfiguration;
 			if (string.IsNullOrWhiteSpace(config?.ApiKey))
@@ -46,7 +47,6 @@ namespace YouTubeEclProvider
 				throw new ConfigurationException("ApiKey is missing from the configuration.");
 			}
 
-			NameSpaceId = NamespaceId;
 			UpdatableChannels = config.UpdatableChannels ?? new string[0];
 			return Task.CompletedTask;
 		}
