@@ -110,7 +110,7 @@ namespace Backend.Tests.Dropbox
         [Fact]
         public async Task AnExpiredAccessTokenIsRefreshed()
         {
-            using (var connector = Start("sl.expired"))
+            using (var connector = Start(dropbox.Server.AddAccessToken(lifetime: TimeSpan.FromSeconds(-1))))
                 Assert.Equal(2, (await List(connector, (await connector.Connector.GetRoot()).Identity)).Count);
         }
 
