@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Tridion.ContentDelivery.AmbientData;
 using Tridion.SmartTarget.Query;
 using Tridion.SmartTarget.Query.Builder;
@@ -104,6 +106,23 @@ namespace Backend.Tests.SmartTarget
             var builder = new QueryBuilder(new TcmUri("tcm:0-5-1"), new[] { "Top" });
             foreach (var trigger in triggers) builder.AddCriteria(new CustomParameterCriteria(trigger.Key, trigger.Value));
             Assert.Contains("gold-members", builder.Execute().Promotions.Select(p => p.PromotionId));
+        }
+   
+        [Fact]
+        public void ExperimentsRunWhateverTheCultureOfTheRequest()
+        {
+            var server = ExperienceHost.Server;
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("fi-FI");
+                var builder = new QueryBuilder(new TcmUri("tcm:0-5-1"), new[] { "Sidebar" });
+                Assert.Contains(builder.Execute().Promotions, p => p is Experiment && p.PromotionId == "banner-test");
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
