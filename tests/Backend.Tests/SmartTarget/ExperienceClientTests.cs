@@ -1,0 +1,37 @@
+using System.Linq;
+using Garletor.Web.Experience.Client;
+using Garletor.Web.Experience.Client.Proxies;
+using Xunit;
+
+namespace Backend.Tests.SmartTarget
+{
+    /// <summary>S3: the Experience Optimization client's query string form and its tracking calls.</summary>
+    public class ExperienceClientTests
+    {
+        [Fact]
+        public void ExecuteQueryReadsParametersSearchAndTriggers()
+        {
+            var server = ExperienceHost.Server;
+            var client = new ExperienceOptimizationClient();
+            ResultSet result = client.ExecuteQuery("st_publication=tcm%3A0-5-1&st_region=Top&fh_view_size=1", "scarf", "am_segments=gold", null);
+
+            Assert.Equal(new[] { "winter-sale", "gold-members" }, result.Promotions.Select(p => p.PromotionId));
+            Assert.Equal(2, result.ItemsTotalCount);
+            Assert.Equal("tcm:5-301", Assert.Single(result.Items).ComponentUriAsString);
+        }
+
+        [Fact]
+        public void TrackingNeedsExperimentDimensions()
+        {
+            var server = ExperienceHost.Server;
+            var client = new ExperienceOptimizationClient();
+            Assert.False(client.TrackView(null, new AnalyticsMetaData()));
+            Assert.True(client.TrackConversion(new ExperimentDimensions { ExperimentId = "client-test", ChosenVariant = 1 }, new AnalyticsMetaData { { "Client-ID", "c1" } }));
+            lock (server.Events)
+            {
+                Assert.Contains(server.Events, e => (string)e["eventType"] == "Conversion" && (string)e["experimentDimensions"]["experimentId"] == "client-test"
+                                                    && (string)e["metadata"]["Client-ID"] == "c1");
+            }
+        }
+    }
+}
