@@ -1,10 +1,17 @@
 <%@ Page Language="C#" %>
 <%@ Register TagPrefix="smarttarget" Namespace="Tridion.SmartTarget.Web.UI" Assembly="Backend" %>
+<script runat="server">
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        // ?terms=...: search terms set by the page instead of the Search control's parameter
+        if (Request.QueryString["terms"] != null) query.SetSearchTerms(Request.QueryString["terms"]);
+    }
+</script>
 <!DOCTYPE html>
 <html>
 <head><title>SmartTarget</title></head>
 <body>
-<smarttarget:Query runat="server" Publication="tcm:0-5-1" PageId="tcm:5-10-64" SiteEditTagName="div">
+<smarttarget:Query ID="query" runat="server" Publication="tcm:0-5-1" PageId="tcm:5-10-64" SiteEditTagName="div">
   <smarttarget:Promotions runat="server" Region="Top" MaxItems="3">
     <ItemTemplate>
       <div class="promotion" id="<%# Eval("PromotionId") %>"><h2><%# Eval("Title") %></h2><p><%# Eval("Slogan") %></p>

@@ -105,6 +105,9 @@ namespace Backend.Tests.SmartTarget
 
             var searched = WebApp.Get("/smarttarget.aspx?q=scarf", "Cookie: st_experiment_banner-test=0");
             Assert.Contains("<ul class=\"items\" data-total=\"1\"><li>tcm:5-301</li></ul>", searched.Text);
+
+            var set = WebApp.Get("/smarttarget.aspx?terms=hat", "Cookie: st_experiment_banner-test=0");   // Query.SetSearchTerms
+            Assert.Contains("<ul class=\"items\" data-total=\"2\"><li>tcm:5-302</li><li>tcm:5-304</li></ul>", set.Text);
         }
     }
 }
