@@ -47,7 +47,7 @@ namespace ConnectorHost
             {
                 var result = RunAsync(list[0], connectorName, list[1], list.Skip(2).ToArray()).GetAwaiter().GetResult();
                 Console.WriteLine(JsonConvert.SerializeObject(result, Formatting.Indented,
-                    new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
+                    new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore, Converters = { new Newtonsoft.Json.Converters.StringEnumConverter() } }));
                 return 0;
             }
             catch (Exception ex)

@@ -10,7 +10,7 @@ namespace ConnectorHost
     {
         private readonly TextWriter writer;
 
-        public HostLogger(ConnectorLogLevel level = ConnectorLogLevel.Info, TextWriter writer = null)
+        public HostLogger(ConnectorLogLevel level = ConnectorLogLevel.Warning, TextWriter writer = null)
         {
             Level = level;
             this.writer = writer ?? Console.Error;

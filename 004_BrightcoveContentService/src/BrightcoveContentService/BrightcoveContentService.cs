@@ -17,6 +17,7 @@ namespace Garletor.Connectors.BrightcoveContentService
     public class BrightcoveContentService : IBrightcoveContentService
     {
         private readonly IBrightcoveClientService clientService;
+        private readonly int pageSize;
 
         /// <summary>
         /// Constructor for the Brightcove Content Service
@@ -24,6 +25,7 @@ namespace Garletor.Connectors.BrightcoveContentService
         public BrightcoveContentService(ConfigurationItem configurationItem)
         {
             clientService = new BrightcoveClientService(configurationItem);
+            pageSize = (configurationItem as BrightcoveConfiguration)?.PageSize ?? 0;
         }
 
         /// <summary>
@@ -76,7 +78,7 @@ namespace Garletor.Connectors.BrightcoveContentService
 
             try
             {
-                var getVideosUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/videos?sort=name";
+                var getVideosUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/videos?sort=name&limit=" + pageSize;
                 var videosJson = await clientService.Get(getVideosUrl, authToken.AccessToken, cancellationToken).ConfigureAwait(false);
                 var videos = JsonConvert.DeserializeObject<List<Video>>(videosJson);
 
@@ -127,7 +129,7 @@ namespace Garletor.Connectors.BrightcoveContentService
 
             try
             {
-                var searchVideosUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/videos?query=name:\"" + searchText + "\"";
+                var searchVideosUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/videos?query=name:\"" + searchText + "\"&limit=" + pageSize;
 
                 var videosJson = await clientService.Get(searchVideosUrl, authToken.AccessToken, cancellationToken).ConfigureAwait(false);
                 var videos = JsonConvert.DeserializeObject<List<Video>>(videosJson);
@@ -255,7 +257,7 @@ namespace Garletor.Connectors.BrightcoveContentService
 
             try
             {
-                var getVideosFromFolderUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/folders/" + contentIdentity.Id + "/videos";
+                var getVideosFromFolderUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/folders/" + contentIdentity.Id + "/videos?limit=" + pageSize;
 
                 var videosJson = await clientService.Get(getVideosFromFolderUrl, authToken.AccessToken, cancellationToken).ConfigureAwait(false);
                 var videos = JsonConvert.DeserializeObject<List<Video>>(videosJson);
@@ -282,7 +284,7 @@ namespace Garletor.Connectors.BrightcoveContentService
 
             try
             {
-                var searchPlaylistsUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/playlists?q=\"" + searchText + "\"";
+                var searchPlaylistsUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/playlists?q=\"" + searchText + "\"&limit=" + pageSize;
 
                 var playlistsJson = await clientService.Get(searchPlaylistsUrl, authToken.AccessToken, cancellationToken).ConfigureAwait(false);
                 var playlists = JsonConvert.DeserializeObject<List<Playlist>>(playlistsJson);
@@ -308,7 +310,7 @@ namespace Garletor.Connectors.BrightcoveContentService
 
             try
             {
-                var getPlaylistsUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/playlists";
+                var getPlaylistsUrl = Constants.CmsApiBaseUri + "/" + contentIdentity.ParentId + "/playlists?limit=" + pageSize;
 
                 var playlistsJson = await clientService.Get(getPlaylistsUrl, authToken.AccessToken, cancellationToken).ConfigureAwait(false);
                 var playlists = JsonConvert.DeserializeObject<List<Playlist>>(playlistsJson);

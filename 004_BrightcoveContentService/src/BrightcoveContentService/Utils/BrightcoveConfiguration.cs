@@ -7,5 +7,7 @@ namespace Garletor.Connectors.BrightcoveContentService.Utils
         public string AccountId { get; set; }
 
         public string GlobalPlayerId { get; set; }
+
+        public int PageSize { get; set; }
     }
 }

@@ -77,6 +77,7 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Services
 				case nameof(DownloadContextType.Thumbnail):
 					var entityIdentity = new EntityIdentity(binaryReference.Id, StructureType.Bundle);
 
+					await this.context.EnsureAuthentication().ConfigureAwait(false);
 					var binaryStream = await this.context.Download(entityIdentity, DownloadContextType.Thumbnail, new System.Threading.CancellationToken()).ConfigureAwait(false);
 					if (binaryStream == null || binaryStream.Length <= 0)
 					{

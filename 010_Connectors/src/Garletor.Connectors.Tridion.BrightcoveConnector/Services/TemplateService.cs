@@ -71,6 +71,7 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Services
 				case nameof(BrightcovePlaylist):
 
 					//playlist with videos
+					await this.context.EnsureAuthentication().ConfigureAwait(false);
 					var playlist = await this.context.GetFile(identity).ConfigureAwait(false) as BrightcovePlaylist;
 					if (playlist != null && playlist.VideoIds != null && playlist.VideoIds.Count > 0)
 					{
@@ -83,6 +84,7 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Services
 					break;
 				case nameof(BrightcovePlayer):
 					//get the player url that was received from Brightcove Tool REST API
+					await this.context.EnsureAuthentication().ConfigureAwait(false);
 					var player = await this.context.GetFile(identity).ConfigureAwait(false) as BrightcovePlayer;
 					if (player != null)
 					{

@@ -275,7 +275,7 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Data
         }
         private BrightcoveFolder CreateRootBrightcoveFolder(string idName, IEntityIdentity parentIdentity)
         {
-            var entity = new BrightcoveFolder(new EntityIdentity(idName, StructureType.Master)
+            var entity = new BrightcoveFolder(new EntityIdentity(idName, StructureType.Folder)
             {
                 NamespaceId = parentIdentity.NamespaceId,
                 LocaleId = parentIdentity.LocaleId,
@@ -317,7 +317,8 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Data
             var config = new BrightcoveContentService.Utils.BrightcoveConfiguration
             {
                 AccountId = configuration.AccountId,
-                GlobalPlayerId = configuration.GlobalPlayerId
+                GlobalPlayerId = configuration.GlobalPlayerId,
+                PageSize = configuration.PageSize
             };
             config.ClientId = configuration.ClientId;
             config.ClientSecret = configuration.ClientSecret;

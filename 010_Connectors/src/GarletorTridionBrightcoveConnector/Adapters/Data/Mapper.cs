@@ -137,11 +137,11 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Data
                 Images = GetImageFields(video),
                 LongDescription = video.LongDescription,
                 Projection = video.Projection,
-                PublishedAt = video.PublishedAt.ToLongTimeString(),
+                PublishedAt = video.PublishedAt.ToString("o"),
                 ReferenceId = video.ReferenceId,
                 Schedule = video.Schedule,
                 Tags = video.Tags,
-                UpdatedAt = video.UpdatedAt.ToLongDateString(),
+                UpdatedAt = video.UpdatedAt.ToString("o"),
                 State = video.State,
                 UpdatedBy = new UserInfo
                 {
