@@ -9,12 +9,14 @@ using Garletor.Connectors.Common.Contract.Exception;
 using Garletor.Connectors.Tridion.BrightcoveConnector;
 using Garletor.Connectors.Tridion.BrightcoveConnector.Entities;
 using Garletor.Connectors.Tridion.BrightcoveConnector.Helpers;
+using ConnectorHost;
 using Servers;
 using Tridion.ConnectorFramework.Connector.SDK;
 using Tridion.ConnectorFramework.Connector.SDK.Content;
 using Tridion.ConnectorFramework.Contracts;
 using Tridion.ConnectorFramework.Contracts.Capabilities;
 using Tridion.ConnectorFramework.Contracts.Content;
+using Tridion.ConnectorFramework.Contracts.Connector;
 using Tridion.ConnectorFramework.Contracts.ContentManager.Capabilities;
 using Tridion.ConnectorFramework.Contracts.Exception;
 using Xunit;
@@ -80,6 +82,23 @@ namespace Backend.Tests.Connectors.Brightcove
                 var playlists = list.Entities.ElementAt(2).Identity;
                 Assert.Equal(playlists, (await List(host, "Playlists")).First().ParentIdentity);
             }
+        }
+
+        [Fact]
+        public async Task Start_registers_the_capabilities_and_entity_schemas_and_Stop_clears_them()
+        {
+            var host = await Start();
+            var wide = host.Connector.CapabilityMetadata.First(m => !(m is IEntityCapabilityMetadata));
+            Assert.Equal(new[] { "DownloadBinary", "ListEntities", "QueryEntities", "Template" }, wide.Capabilities.Select(c => c.Name).OrderBy(n => n));
+            var video = host.Connector.CapabilityMetadata.OfType<IEntityCapabilityMetadata>().Single(m => m.Type == "brightcovevideo");
+            Assert.False(video.EntitySchema.IsContainer);
+            Assert.Contains(video.EntitySchema.Fields, f => f.Name == "VideoId" && f.Description == "Video Id");
+            Assert.True(host.Connector.CapabilityMetadata.OfType<IEntityCapabilityMetadata>().Single(m => m.Type == "brightcovefolder").EntitySchema.IsContainer);
+            Assert.NotNull(await host.Connector.GetCapability<IGetEntityCapability>("BrightcovePlaylist"));
+            Assert.Null(await host.Connector.GetCapability<IListEntitiesCapability>(nameof(BrightcoveVideo)));
+            host.Dispose();
+            Assert.Empty(host.Connector.CapabilityMetadata);
+            Assert.Null(await host.Connector.GetCapability<IListEntitiesCapability>());
         }
 
         [Fact]
