@@ -12,7 +12,6 @@ using Garletor.Connectors.DropboxContentService.Contracts.Content;
 using Garletor.Connectors.DropboxContentService.Contracts.Models;
 using Garletor.Connectors.Common.Contract.Configuration;
 using Garletor.Connectors.DropboxContentService.Contracts.Client;
-using Garletor.Connectors.ContentService.Features;
 using Garletor.Connectors.ContentService;
 
 namespace Garletor.Connectors.DropboxContentService.Content
@@ -63,6 +62,7 @@ namespace Garletor.Connectors.DropboxContentService.Content
 			{
 				AccessToken = authToken.AccessToken,
 				CreationDate = authToken.CreationDate,
+				ExpiryDate = authToken.ExpiryDate,
 				Scope = authToken.Scope,
 				TokenType = authToken.TokenType,
 			};

@@ -5,7 +5,6 @@ using Garletor.Connectors.Common.Contract.Configuration;
 using Garletor.Connectors.ContentService.Contract;
 using Garletor.Connectors.Tridion.BrightcoveConnector.Configuration;
 using Garletor.Connectors.Tridion.BrightcoveConnector.Entities;
-using Garletor.Connectors.Tridion.BrightcoveConnector.Extensions;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -276,7 +275,7 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Data
         }
         private BrightcoveFolder CreateRootBrightcoveFolder(string idName, IEntityIdentity parentIdentity)
         {
-            var entity = new BrightcoveFolder(new EntityIdentity(idName, StructureType.Master)
+            var entity = new BrightcoveFolder(new EntityIdentity(idName, StructureType.Folder)
             {
                 NamespaceId = parentIdentity.NamespaceId,
                 LocaleId = parentIdentity.LocaleId,
@@ -318,7 +317,8 @@ namespace Garletor.Connectors.Tridion.BrightcoveConnector.Data
             var config = new BrightcoveContentService.Utils.BrightcoveConfiguration
             {
                 AccountId = configuration.AccountId,
-                GlobalPlayerId = configuration.GlobalPlayerId
+                GlobalPlayerId = configuration.GlobalPlayerId,
+                PageSize = configuration.PageSize
             };
             config.ClientId = configuration.ClientId;
             config.ClientSecret = configuration.ClientSecret;
