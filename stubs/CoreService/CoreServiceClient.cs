@@ -109,7 +109,7 @@ namespace Tridion.ContentManager.CoreService.Client
     /// <summary>A CM user with the publications' allowed actions and the subjects' rights the CM gives it.</summary>
     public class ContentManagerUser : UserData
     {
-        public Dictionary<string, int> AllowedActions { get; set; }
+        public Dictionary<string, int> PublicationActions { get; set; }
         public Dictionary<string, Rights> Rights { get; set; }
 
         public AccessTokenData ToAccessToken()
@@ -237,7 +237,7 @@ namespace Tridion.ContentManager.CoreService.Client
                     {
                         Id = p.Id,
                         Title = p.Title,
-                        AllowedActions = new AllowedActionsData { Allow = user.Privileges == 1 ? -1 : user.AllowedActions != null && user.AllowedActions.ContainsKey(p.Id) ? user.AllowedActions[p.Id] : 0 }
+                        AllowedActions = new AllowedActionsData { Allow = user.Privileges == 1 ? -1 : user.PublicationActions != null && user.PublicationActions.ContainsKey(p.Id) ? user.PublicationActions[p.Id] : 0 }
                     }).ToArray();
                 }
                 return new IdentifiableObjectData[0];

@@ -139,7 +139,7 @@ namespace Backend.Tests.Extensions
 
         public void SetAllowedActions(string publicationId, int allowed)
         {
-            ContentManagerStore.Current.Users.ForEach(u => u.AllowedActions = new Dictionary<string, int> { { publicationId, allowed } });
+            ContentManagerStore.Current.Users.ForEach(u => u.PublicationActions = new Dictionary<string, int> { { publicationId, allowed } });
         }
 
         public void WriteFile(string path, byte[] content)

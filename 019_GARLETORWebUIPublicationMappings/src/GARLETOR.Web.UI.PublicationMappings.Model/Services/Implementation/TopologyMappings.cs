@@ -112,7 +112,7 @@ namespace GARLETOR.Web.UI.PublicationMappings.Model.Services.Implementation
                 new XAttribute("Id", mapping.Id),
                 new XAttribute("WebApplicationId", mapping.WebApplicationId),
                 new XAttribute("EnvironmentPurpose", mapping.EnvironmentPurpose),
-                new XAttribute("BaseMappedUrl", Regex.Replace(mapping.PrimaryMappedUrl, mapping.RelativeUrl + "$", string.Empty)),
+                new XAttribute("BaseMappedUrl", Regex.Replace(mapping.PrimaryMappedUrl, Regex.Escape(mapping.RelativeUrl) + "$", string.Empty)),
                 new XAttribute("RelativeUrl", mapping.RelativeUrl),
                 new XAttribute("PublicationId", mapping.PublicationId),
                 new XAttribute("HasPublishedItems", HasPublishedItems(mapping)),
