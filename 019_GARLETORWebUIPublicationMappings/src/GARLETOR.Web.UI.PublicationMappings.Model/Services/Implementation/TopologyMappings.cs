@@ -90,7 +90,7 @@ namespace GARLETOR.Web.UI.PublicationMappings.Model.Services.Implementation
                         RelativeUrl = data.RelativeUrl,
                         PublicationId = data.PublicationId,
                         IsOffline = data.IsOffline,
-                    });
+                    }).ToList();
             }
             catch (InvalidOperationException ex)
             {
