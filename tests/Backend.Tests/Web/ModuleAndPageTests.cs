@@ -65,6 +65,15 @@ namespace Backend.Tests.Web
         }
 
         [Fact]
+        public void ScriptInTheQueryIsRefused()
+        {
+            var r = WebApp.Get("/Core/Scripts/Core.js?x=%3Cscript%3E");
+            Assert.Equal(500, r.Status);
+            Assert.Contains("Invalid query parameters &quot;x%3d%3cscript%3e&quot;.", r.Text);
+            Assert.Equal(200, WebApp.Get("/Core/Scripts/Core.js?x=script").Status);
+        }
+
+        [Fact]
         public void IconAndVersionedUrlsAreRewrittenToTheirFiles()
         {
             var icon = WebApp.Get("/Editors/Sample/icon.png?name=folder&size=16");
