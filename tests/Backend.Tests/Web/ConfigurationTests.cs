@@ -17,36 +17,16 @@ namespace Backend.Tests.Web
         [InlineData("<theme>", "<theme><colour>red</colour>", "Sample.config", "colour")]
         public void InvalidConfigurationFileIsReported(string find, string replace, string file, string element)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "webcore-invalid-" + Guid.NewGuid().ToString("N"));
-            try
+            string path = null;
+            var r = WebApp.WithChangedCopy(dir =>
             {
-                Copy(WebApp.Dir, dir);
-                string path = Directory.GetFiles(dir, file, SearchOption.AllDirectories)[0];
+                path = Directory.GetFiles(dir, file, SearchOption.AllDirectories)[0];
                 File.WriteAllText(path, File.ReadAllText(path).Replace(find, replace));
-                // a process of its own: a second application over a copy of web/bin would share this process's Servers types
-                var r = WebApp.GetFromOwnServer(dir, "/Core/Resources.axd?cnt=config");
-                Assert.Equal(500, (int)r.StatusCode);
-                string text = r.Content.ReadAsStringAsync().Result;
-                Assert.Contains("Loading configuration file &quot;" + path + "&quot; failed", text);
-                Assert.Contains(element, text);
-            }
-            finally
-            {
-                try { Directory.Delete(dir, true); } catch (IOException) { }
-            }
-        }
-
-        private static void Copy(string from, string to)
-        {
-            foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-            {
-                Directory.CreateDirectory(d.Replace(from, to));
-            }
-            Directory.CreateDirectory(to);
-            foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                File.Copy(f, f.Replace(from, to));
-            }
+            }, client => client.GetAsync("/Core/Resources.axd?cnt=config").Result);
+            Assert.Equal(500, (int)r.StatusCode);
+            string text = r.Content.ReadAsStringAsync().Result;
+            Assert.Contains("Loading configuration file &quot;" + path + "&quot; failed", text);
+            Assert.Contains(element, text);
         }
 
         [Fact]

@@ -32,6 +32,23 @@ namespace Backend.Tests.Web
         }
 
         [Fact]
+        public void BasicCsrfModuleOnlyWantsTheHeader()
+        {
+            var codes = WebApp.WithChangedCopy(dir =>
+            {
+                string config = Path.Combine(dir, "web.config");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("Http.AntiCsrfModule,", "Http.AntiCsrfBasicModule,"));
+            }, client =>
+            {
+                var without = client.PostAsync(Service, new System.Net.Http.StringContent("[]", System.Text.Encoding.UTF8, "application/json")).Result;
+                var with = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, Service) { Content = new System.Net.Http.StringContent("[]", System.Text.Encoding.UTF8, "application/json") };
+                with.Headers.Add("X-Tridion-Token", "any");
+                return (int)without.StatusCode + "," + without.Headers.Contains("Set-Cookie") + "," + (int)client.SendAsync(with).Result.StatusCode;
+            });
+            Assert.Equal("409,False,200", codes);
+        }
+
+        [Fact]
         public void CommunicatorRefusesInvocationsOfOtherHosts()
         {
             string token = WebApp.Send("POST", Service, "[]").Header("Set-Cookie").Split(';')[0].Split('=')[1];

@@ -51,29 +51,50 @@ namespace Backend.Tests.Web
             return System.IO.Path.Combine(Dir, relativePath.Replace('/', System.IO.Path.DirectorySeparatorChar));
         }
 
-        /// <summary>Starts "Servers.exe web" over a web folder in a process of its own, sends one GET, stops the process.</summary>
-        public static System.Net.Http.HttpResponseMessage GetFromOwnServer(string dir, string pathAndQuery)
+        /// <summary>
+        /// Runs a request against a copy of web/ that <paramref name="change"/> alters, served by "Servers.exe web" in a
+        /// process of its own (a second application over a copy of web/bin would share this process's Servers types).
+        /// </summary>
+        public static T WithChangedCopy<T>(Action<string> change, Func<System.Net.Http.HttpClient, T> request)
         {
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string servers = typeof(WebServer).Assembly.Location;
-            string args = "web --dir \"" + dir + "\" --port " + port;
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            var start = new System.Diagnostics.ProcessStartInfo(mono ? "mono" : servers, mono ? "\"" + servers + "\" " + args : args) { UseShellExecute = false, RedirectStandardOutput = true };
-            using (var process = System.Diagnostics.Process.Start(start))
-            using (var client = new System.Net.Http.HttpClient())
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "webcore-" + Guid.NewGuid().ToString("N"));
+            try
             {
-                try
+                foreach (string d in System.IO.Directory.GetDirectories(Dir, "*", System.IO.SearchOption.AllDirectories))
                 {
-                    process.StandardOutput.ReadLine(); // "web: serving ..." once listening
-                    return client.GetAsync("http://127.0.0.1:" + port + pathAndQuery).Result;
+                    System.IO.Directory.CreateDirectory(d.Replace(Dir, dir));
                 }
-                finally
+                foreach (string f in System.IO.Directory.GetFiles(Dir, "*", System.IO.SearchOption.AllDirectories))
                 {
-                    process.Kill();
+                    System.IO.File.Copy(f, f.Replace(Dir, dir));
                 }
+                change(dir);
+                var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                string servers = typeof(WebServer).Assembly.Location;
+                string args = "web --dir \"" + dir + "\" --port " + port;
+                bool mono = Type.GetType("Mono.Runtime") != null;
+                var start = new System.Diagnostics.ProcessStartInfo(mono ? "mono" : servers, mono ? "\"" + servers + "\" " + args : args) { UseShellExecute = false, RedirectStandardOutput = true };
+                using (var process = System.Diagnostics.Process.Start(start))
+                using (var client = new System.Net.Http.HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + port) })
+                {
+                    try
+                    {
+                        process.StandardOutput.ReadLine(); // "web: serving ..." once listening
+                        client.DefaultRequestHeaders.UserAgent.ParseAdd("Chrome/120");
+                        return request(client);
+                    }
+                    finally
+                    {
+                        process.Kill();
+                    }
+                }
+            }
+            finally
+            {
+                try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
             }
         }
 
