@@ -29,6 +29,12 @@ namespace Backend.Tests.Extensions
         }
 
         [Fact]
+        public void BundlesAreRequiredForItemsInABundleWorkflow()
+        {
+            Assert.Equal("tcm:1-30-8;tcm:1-10,True,True;tcm:1-11,True,False;tcm:1-12,False,False", ExtensionsHost.Model().BundleRequirements()[0]);
+        }
+
+        [Fact]
         public void ANewSessionUpdatesTheUsersLanguage()
         {
             Assert.Equal("1036,1036,1036", ExtensionsHost.Model().UpdateLanguageInNewSession(1036, 1036)[0]);

@@ -216,6 +216,20 @@ namespace Backend.Tests.Extensions
             });
         }
 
+        public string[] BundleRequirements()
+        {
+            var store = ContentManagerStore.Current;
+            store.VirtualFolderTypeSchemas[Tridion.Web.CMUtils.Constants.BundleSchemaNs] = "tcm:1-30-8";
+            store.ProcessDefinitions["tcm:1-10"] = "tcm:1-40-131076";
+            store.ProcessDefinitions["tcm:1-11"] = "tcm:1-41-131076";
+            store.Bundles["tcm:1-10"] = new List<Newtonsoft.Json.Linq.JObject> { Newtonsoft.Json.Linq.JObject.Parse("{\"ID\":\"tcm:1-50-8192\",\"BundleProcessId\":\"tcm:1-40-131076\"}") };
+            return Request(request =>
+            {
+                var session = Tridion.Web.CMUtils.CMSession.GetInstance();
+                return session.GetBundleSystemSchemaId() + ";" + string.Join(";", session.IsBundleRequired(new[] { "tcm:1-10", "tcm:1-11", "tcm:1-12" }).Select(r => r.Id + "," + r.Required + "," + r.AlreadyAdded));
+            });
+        }
+
         public string[] UpdateLanguageInNewSession(int language, int locale)
         {
             Request(request => Tridion.Web.CMUtils.CMSession.GetInstance().LanguageId.ToString());
