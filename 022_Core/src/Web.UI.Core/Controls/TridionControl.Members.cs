@@ -4,8 +4,10 @@ namespace Tridion.Web.UI.Controls
 {
 	/// <summary>
 	/// Base of the Tridion server controls: renders one element (TagName) with the id, the css class
-	/// (BaseClass followed by Class) and the title, then its children.
+	/// (BaseClass followed by Class) and the title, then its children (parsed from the markup as controls).
 	/// </summary>
+	[ParseChildren(false)]
+	[PersistChildren(true)]
 	public partial class TridionControl
 	{
 		/// <summary>

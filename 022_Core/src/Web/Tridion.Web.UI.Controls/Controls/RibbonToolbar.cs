@@ -131,7 +131,7 @@ namespace Tridion.Web.UI.Controls
 		/// <param name="id">The identifier for the control to be found. </param>
 		public new Control FindControl(string id)
 		{
-			if (this != null)
+			if (!string.IsNullOrEmpty(ExternalControl))
 				return FindExternalControl(id);
 			return base.FindControl(id);
 		}

@@ -147,7 +147,7 @@ namespace Tridion.Web.UI.Controls
             RenderAttributes(writer);
             writer.Write(HtmlTextWriter.TagRightChar);
             writer.WriteLine();
-            writer.Indent--;
+            writer.Indent++;
 
             RenderChildren(writer);
 

@@ -36,7 +36,7 @@ namespace Tridion.Web.UI.Controls
 
         public Control FindControl(string id)
 		{
-			if(this != null)
+			if(!string.IsNullOrEmpty(ExternalControl))
 			{
 				return FindExternalControl(id);
 			}

@@ -35,7 +35,7 @@ namespace Tridion.Web.UI.Controls
         protected override void RenderAttributes(HtmlTextWriter writer)
         {
             base.RenderAttributes(writer);
-            if (ListId != "")
+            if (!string.IsNullOrEmpty(ListId))
             {
                 writer.WriteAttribute("c:listId", ListId);
             }

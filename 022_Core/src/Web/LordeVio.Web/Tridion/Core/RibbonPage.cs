@@ -144,6 +144,7 @@ namespace Tridion.Web.UI.Controls
             if (!(cols[i] is RibbonGroup))
             {
                cols.Remove(cols[i]);
+               i--;
             }
          }
       }

@@ -132,7 +132,7 @@ namespace Tridion.Web.UI.Controls
                }
 
                // Add group dependencies
-               _groupDependencies.Add(extensionInfo.Name, extensionInfo.GroupDependencies);
+               _groupDependencies[extensionInfo.Name] = extensionInfo.GroupDependencies;
             });
 
             // Remove controls
@@ -211,7 +211,7 @@ namespace Tridion.Web.UI.Controls
                   Controls.Add(resource.ToWidget());
 
                   // add group dependencies
-                  _groupDependencies.Add(resource.Name, resource.GroupDependencies);
+                  _groupDependencies[resource.Name] = resource.GroupDependencies;
                }
                else
                {

@@ -380,7 +380,7 @@ namespace Tridion.Web.UI.Core.Extensibility
                             XmlElement extensionElement = (XmlElement)extensioNode;
                             string name = extensionElement.GetAttribute("name");
                             string id = extensionElement.GetAttribute("id");
-                            retVal.ControlsToRemove.Add(extensioNode.Attributes["name"].Value);
+                            retVal.ControlsToRemove.Add(id);
                         }
                     }
 
@@ -795,7 +795,7 @@ namespace Tridion.Web.UI.Core.Extensibility
                             XmlElement extensionElement = (XmlElement)extensioNode;
                             string name = extensionElement.GetAttribute("name");
                             string id = extensionElement.GetAttribute("id");
-                            retVal.ControlsToRemove.Add(extensioNode.Attributes["name"].Value);
+                            retVal.ControlsToRemove.Add(id);
                         }
                     }
 
@@ -965,7 +965,7 @@ namespace Tridion.Web.UI.Core.Extensibility
                         }
                         if (IsApplicable(extensioNode as XmlElement, context))
                         {
-                            retVal.ControlsToRemove.Add(name);
+                            retVal.ControlsToRemove.Add(id);
                         }
                     }
                     extensionNL = node.SelectNodes(String.Format("ext:{0}/ext:add/ext:extension", nodeName), ConfigurationManager.NamespaceManager);
