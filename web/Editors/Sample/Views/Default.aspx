@@ -1,5 +1,6 @@
 <%@ Page Language="C#" Inherits="Tridion.Web.UI.Controls.TridionPage" %>
 <%@ Register TagPrefix="c" Namespace="Tridion.Web.UI.Core.Controls" Assembly="Backend" %>
+<%@ Register TagPrefix="ui" Namespace="Tridion.Web.UI.Controls" Assembly="Backend" %>
 <!DOCTYPE html>
 <html>
 <head>
@@ -16,5 +17,36 @@
 </head>
 <body>
   <div id="Dashboard"></div>
+  <ui:RibbonToolbar runat="server" ID="Toolbar">
+    <ui:RibbonPage runat="server" ID="HomePage" Label="Home">
+      <ui:RibbonGroup runat="server" ID="EditGroup" Label="Edit">
+        <ui:RibbonButton runat="server" ID="NewBtn" Label="New" Title="New item" CommandName="New" />
+        <ui:RibbonButton runat="server" ID="DeleteBtn" Label="Delete" CommandName="Delete" />
+        <ui:RibbonButton runat="server" ID="RefreshBtn" Label="Refresh" CommandName="Refresh" IsSmallButton="true" />
+      </ui:RibbonGroup>
+    </ui:RibbonPage>
+    <ui:RibbonPage runat="server" ID="ViewPage" Label="View" ExternalControl="~/Views/ViewRibbonPage.ascx" />
+  </ui:RibbonToolbar>
+  <ui:Splitter runat="server" ID="MainSplitter" SectionAID="Navigation" SectionBID="Main" />
+  <ui:Tree runat="server" ID="Navigation" TreeHead="~/Lists/Items.xml" />
+  <ui:Deck runat="server" ID="Main" ActivePage="ItemsPage">
+    <ui:DeckPage runat="server" ID="ItemsPage" Label="Items">
+      <ui:Panel runat="server" ID="ItemsPanel" Label="Items">
+        <ui:Pager runat="server" ID="ItemsPager" />
+      </ui:Panel>
+    </ui:DeckPage>
+    <ui:DeckPage runat="server" ID="PartPage" Label="Part" ExternalControl="~/Views/Part.ascx" />
+  </ui:Deck>
+  <ui:TabControl runat="server" ID="Tabs" ActivePage="GeneralTab">
+    <ui:TabPage runat="server" ID="GeneralTab" Label="General">
+      <ui:Dropdown runat="server" ID="Kind" NullText="(none)" />
+      <ui:DatePicker runat="server" ID="When" />
+    </ui:TabPage>
+    <ui:TabPage runat="server" ID="MoreTab" Label="More" />
+  </ui:TabControl>
+  <ui:ExtendableArea runat="server" ID="Footer" ExternalControl="~/Views/Part.ascx" />
+  <ui:WidgetsView runat="server" ID="Widgets">
+    <ui:Widget runat="server" ID="PartWidget" Name="Part" ExternalControl="~/Views/Part.ascx" />
+  </ui:WidgetsView>
 </body>
 </html>
