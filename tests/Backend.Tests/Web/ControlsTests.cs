@@ -71,7 +71,7 @@ namespace Backend.Tests.Web
         }
 
         [Fact]
-        public void ConfiguredExtensionsAddAndRemoveRibbonButtonsAndTabs()
+        public void ConfiguredExtensionsAddAndRemoveRibbonButtonsTabsAndOptions()
         {
             string html = Page();
             // added into its page and group, before the button it names
@@ -81,6 +81,9 @@ namespace Backend.Tests.Web
             // a tab removed by its id
             Assert.Contains("id=\"GeneralTab_switch\"", html);
             Assert.DoesNotContain("id=\"MoreTab", html);
+            // an option removed by its id
+            Assert.Contains("<div id=\"GeneralOption\" class=\"menuoption selected\">", html);
+            Assert.DoesNotContain("id=\"AdvancedOption", html);
         }
 
         [Fact]

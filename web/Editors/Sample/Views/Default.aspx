@@ -45,6 +45,10 @@
     <ui:TabPage runat="server" ID="MoreTab" Label="More" />
   </ui:TabControl>
   <ui:ExtendableArea runat="server" ID="Footer" ExternalControl="~/Views/Part.ascx" />
+  <ui:OptionsPanel runat="server" ID="Options">
+    <ui:Option runat="server" ID="GeneralOption" Label="General" PageUrl="~/Views/Part.ascx" />
+    <ui:Option runat="server" ID="AdvancedOption" Label="Advanced" PageUrl="~/Views/Part.ascx" />
+  </ui:OptionsPanel>
   <ui:WidgetsView runat="server" ID="Widgets">
     <ui:Widget runat="server" ID="PartWidget" Name="Part" ExternalControl="~/Views/Part.ascx" />
   </ui:WidgetsView>
