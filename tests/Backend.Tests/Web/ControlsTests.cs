@@ -56,6 +56,9 @@ namespace Backend.Tests.Web
             Assert.Contains("Sample.Commands.Refresh = function", js.Text);
             // the controls' scripts are core resources: the core bundle serves them, the page bundle leaves them out
             Assert.DoesNotContain("Tridion.Controls.RibbonButton = function", js.Text);
+            // the added ribbon button's extension resources come with the page
+            Assert.Contains("SampleExtensions.Publish = function", js.Text);
+            Assert.Contains("#PublishBtn .image", css.Text);
             var core = WebApp.Get("/Core/Resources.axd?cnt=core");
             Assert.Contains("Tridion.Controls.RibbonButton = function", core.Text);
             Assert.Contains("Tridion.Controls.DatePicker = function", core.Text);
