@@ -11,10 +11,12 @@ namespace Backend.Tests.Extensions
     [Collection("Extensions")]
     public class DataExtenderBehaviorTests
     {
-        [Fact]
-        public void TheConfiguredExtenderChangesRequestAndResponse()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheConfiguredExtenderChangesRequestAndResponse(bool behaviourOnTheServiceClass)
         {
-            string url = ExtensionsHost.Model().StartEchoService() + "Echo";
+            string url = ExtensionsHost.Model().StartEchoService(behaviourOnTheServiceClass) + "Echo";
             using (var http = new HttpClient())
             {
                 var response = http.PostAsync(url, new StringContent("\"<in a=\\\"1\\\"/>\"", Encoding.UTF8, "application/json")).Result;

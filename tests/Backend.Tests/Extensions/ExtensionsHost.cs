@@ -183,22 +183,26 @@ namespace Backend.Tests.Extensions
             return Request(request => SaveUserSettings(xml, request));
         }
 
-        private static System.ServiceModel.Web.WebServiceHost _echoHost;
+        private static readonly Dictionary<Type, System.ServiceModel.ServiceHost> EchoHosts = new Dictionary<Type, System.ServiceModel.ServiceHost>();
 
-        /// <summary>Hosts the echo service in this application on a free 127.0.0.1 port; gives its address.</summary>
-        public string StartEchoService()
+        /// <summary>Hosts an echo service (its contract on the interface or on the class) in this application on a free 127.0.0.1 port; gives its address.</summary>
+        public string StartEchoService(bool classContract = false)
         {
-            if (_echoHost == null)
+            Type service = classContract ? typeof(EchoClassService) : typeof(EchoService);
+            System.ServiceModel.ServiceHost host;
+            if (!EchoHosts.TryGetValue(service, out host))
             {
                 var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
                 listener.Start();
                 int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
                 listener.Stop();
-                _echoHost = new System.ServiceModel.Web.WebServiceHost(typeof(EchoService), new Uri("http://127.0.0.1:" + port + "/echo/"));
-                _echoHost.AddServiceEndpoint(typeof(IEchoService), new System.ServiceModel.WebHttpBinding(), "");
-                _echoHost.Open();
+                var address = new Uri("http://127.0.0.1:" + port + "/echo/");
+                // a class contract is hosted as web/ hosts 019's service: through the class-contract host stand-in
+                EchoHosts[service] = host = classContract ? new Stubs.Wcf.ClassContractServiceHost(service, new[] { address }) : new System.ServiceModel.ServiceHost(service, address);
+                host.AddServiceEndpoint(classContract ? service : typeof(IEchoService), new System.ServiceModel.WebHttpBinding(), "").Behaviors.Add(new System.ServiceModel.Description.WebHttpBehavior());
+                host.Open();
             }
-            return _echoHost.BaseAddresses[0].ToString();
+            return host.BaseAddresses[0].ToString();
         }
 
         public object[] Pipelines()
@@ -303,6 +307,19 @@ namespace Backend.Tests.Extensions
     /// <summary>A WCF service of the tests: answers the request XML it received inside an echo element.</summary>
     public class EchoService : IEchoService
     {
+        public string Echo(string xml)
+        {
+            return "<echo>" + xml + "</echo>";
+        }
+    }
+
+    /// <summary>The echo service as its own contract, with the behaviour on the class (as 019's service has it).</summary>
+    [System.ServiceModel.ServiceContract]
+    [DataExtenderBehavior(XmlReaderRequestParameter = "xml")]
+    public class EchoClassService
+    {
+        [System.ServiceModel.OperationContract]
+        [System.ServiceModel.Web.WebInvoke(Method = "POST", RequestFormat = System.ServiceModel.Web.WebMessageFormat.Json, ResponseFormat = System.ServiceModel.Web.WebMessageFormat.Json)]
         public string Echo(string xml)
         {
             return "<echo>" + xml + "</echo>";
