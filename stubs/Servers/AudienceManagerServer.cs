@@ -7,7 +7,8 @@
 // It creates, updates and finds contacts (by internal id, by identification keys = the values of the identification
 // fields in ordinal order, or by a tracking parameter "contactId.mailingItemId[.linkId]"), refuses a create whose
 // identification keys are taken, lists segments and a contact's segments, digests passwords (salted PBKDF2) and checks
-// them, and records the tracked actions (TrackedActions). Usage: Servers.exe audiencemanager <data.json> [port]
+// them, and records the tracked actions (TrackedActions). A contact is sent with every field of the structure.
+// Usage: Servers.exe audiencemanager <data.json> [port]
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -206,6 +207,14 @@ namespace Servers
             }
             if (contact == null) throw new Failure("ContactDoesNotExist", "No contact with " + description + ".");
             contact = (JObject)contact.DeepClone();
+            var stored = ((JArray)contact["extendedDetails"] ?? new JArray()).OfType<JObject>().ToList();
+            contact["extendedDetails"] = new JArray(_structure["extendedDetails"].Select(field =>
+            {
+                var detail = (JObject)field.DeepClone();
+                var value = stored.FirstOrDefault(v => (string)v["fieldName"] == (string)field["fieldName"]);
+                foreach (var name in new[] { "stringValue", "integerValue", "decimalValue", "dateValue" }) detail[name] = value?[name]?.DeepClone();
+                return detail;
+            }));
             if (parsed != null) contact["mailingUri"] = MailingUri(parsed.MailingId);
             return contact;
         }

@@ -92,10 +92,12 @@ namespace Backend.Tests.Delivery
         }
 
         [Fact]
-        public void SegmentWithoutOutboundEmailFilterIsFound()
+        public void FilterWithoutOutboundEmailFilterIsCloned()
         {
-            Segment.ClearCache();
-            Assert.Equal("Everyone", Segment.FromId(new TcmUri("tcm:5-12-198656")).Title);
+            var filter = new ContactFilter { ContactEnabled = ContactEnabled.Yes };
+            var clone = filter.CloneFilter();
+            Assert.Equal(ContactEnabled.Yes, clone.ContactEnabled);
+            Assert.Null(clone.OutboundEmailFilter);
         }
 
         [Fact]

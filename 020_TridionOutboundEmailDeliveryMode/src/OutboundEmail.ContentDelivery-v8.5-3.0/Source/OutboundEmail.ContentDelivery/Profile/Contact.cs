@@ -373,7 +373,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
         {
             get 
             {
-                return TcmUriConverters.GarletorToTridion(_wrappedContact.MailingUri);
+                return _wrappedContact.MailingUri == null ? null : TcmUriConverters.GarletorToTridion(_wrappedContact.MailingUri);
             }
         }
 
@@ -381,7 +381,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
         {
             get
             {
-                return TcmUriConverters.GarletorToTridion(_wrappedContact.ManagementSystemContactId);
+                return _wrappedContact.ManagementSystemContactId == null ? null : TcmUriConverters.GarletorToTridion(_wrappedContact.ManagementSystemContactId);
             }
             set
             {

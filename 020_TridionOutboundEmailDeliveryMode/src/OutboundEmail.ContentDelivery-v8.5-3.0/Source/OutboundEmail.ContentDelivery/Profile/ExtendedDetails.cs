@@ -44,7 +44,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
         {
             try
             {
-                return false;
+                return !Garletor.AudienceManager.ContentDelivery.Profile.ExtendedDetails.GetExtendedDetailsFromCache()[fieldName].Nullable;
             }
             catch (Exception ex)
             {
@@ -181,7 +181,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
 
         public IEnumerator GetEnumerator()
         {
-            return _extendedDetalEnumerator;
+            return new ExtendedDetailsEnumerator(_wrappedDetails);
         }
 
         public string UniqueIndexName

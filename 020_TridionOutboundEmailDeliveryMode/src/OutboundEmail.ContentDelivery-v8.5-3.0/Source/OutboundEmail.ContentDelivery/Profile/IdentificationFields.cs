@@ -50,7 +50,7 @@ namespace Tridion.OutboundEmail.ContentDelivery.Profile
 
         public IEnumerator GetEnumerator()
         {
-            return _extendedDetailsEnumerator;
+            return new ExtendedDetailsEnumerator(_wrappedIdentificationFields);
         }
     }
 }
