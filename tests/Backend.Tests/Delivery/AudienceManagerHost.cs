@@ -16,7 +16,8 @@ namespace Backend.Tests.Delivery
             DiscoveryHost.Use("audiencemanager", @"{
   ""PublicationMapping"": [ { ""Id"": ""5"", ""ExtensionProperties"": [ { ""Key"": ""AudienceManager-SynchronizationTarget"", ""Value"": ""Default"" } ] } ],
   ""AudienceManagerCapability"": [ { ""AudienceManagerTargets"": [ { ""Name"": ""Default"", ""URI"": """ + server.ServiceUri + @""" } ] } ],
-  ""PublishedItem"": [ { ""Id"": ""tcm:5-30-64"", ""Url"": ""/offers/index.html"" }, { ""Id"": ""tcm:5-20"", ""Url"": ""/offers/index.html"" } ]
+  ""PublishedItem"": [ { ""Id"": ""tcm:5-30-64"", ""Url"": ""/offers/index.html"" }, { ""Id"": ""tcm:5-20"", ""Url"": ""/offers/index.html"" },
+                         { ""Id"": ""tcm:6-40-64"", ""Url"": ""/six/index.html"" } ]
 }");
             return server;
         });

@@ -32,12 +32,15 @@ namespace Backend.Tests.Delivery
         {
             var contact = NewContact("bob@example.org", "Bob");
             contact.ExtendedDetails["AGE"].SetValueFromString("42");
+            contact.ExtendedDetails["BIRTHDATE"].SetValueFromString("1980-05-17T10:00:00");
             contact.Save(null);
             Assert.True(contact.InternalId.ItemId > 1);
 
             var read = Contact.FromInternalId(contact.InternalId);
             Assert.Equal("Bob", read.ExtendedDetails["NAME"].StringValue);
             Assert.Equal(42, read.ExtendedDetails["AGE"].IntegerValue);
+            Assert.Equal(new DateTime(1980, 5, 17, 10, 0, 0), (DateTime)read.ExtendedDetails["BIRTHDATE"].Value);
+            Assert.Equal(contact.ExtendedDetails["BIRTHDATE"].GetValueAsString(), read.ExtendedDetails["BIRTHDATE"].GetValueAsString());
             read.ExtendedDetails["NAME"].StringValue = "Robert";
             read.Save(null);
 
@@ -54,6 +57,8 @@ namespace Backend.Tests.Delivery
         {
             Assert.Throws<ContactAlreadyExistsException>(() => NewContact("ann@example.org", "Other Ann").Save(null));
             Assert.Throws<ContactDoesNotExistException>(() => Contact.FromIdentificationKeys(new[] { "nobody@example.org" }));
+            Assert.Throws<ContactNotIdentifiableException>(() => Contact.FromIdentificationKeys(new string[0]));
+            Assert.Throws<InvalidContactDataException>(() => new Contact().ExtendedDetails["NAME"].SetValueFromString(new string('x', 51)));
             Assert.Throws<ContactDoesNotExistException>(() => Contact.FromInternalId(new TcmUri(0, 999, ItemType.Contact)));
 
             var fromMail = Contact.FromEmailQueryString("1.7");
@@ -67,6 +72,32 @@ namespace Backend.Tests.Delivery
             var contact = new Contact();
             var ex = Assert.Throws<InvalidContactDataException>(() => contact.Save(null));
             Assert.Equal("The mandatory extended detail 'Email' has no value.", ex.Message);
+        }
+
+        [Fact]
+        public void PublicationComesFromTheClaimStoreOrThePageAndMustBeMapped()
+        {
+            var claims = Tridion.ContentDelivery.AmbientData.AmbientDataContext.CurrentClaimStore;
+            var publicationClaim = new Uri("taf:claim:publication:id");
+            var urlClaim = new Uri("taf:request:full_url");
+            try
+            {
+                claims.Put(publicationClaim, "6", ClaimValueScope.Request);
+                var ex = Assert.Throws<AudienceManagerException>(() => Digests.DigestPassword("x"));
+                Assert.Contains("publication '6'", ex.Message);
+
+                claims.Put(publicationClaim, null, ClaimValueScope.Request);
+                claims.Put(urlClaim, "http://127.0.0.1/six/index.html", ClaimValueScope.Request);
+                Assert.Contains("publication '6'", Assert.Throws<AudienceManagerException>(() => Digests.DigestPassword("x")).Message);
+
+                claims.Put(urlClaim, "http://127.0.0.1/offers/index.html", ClaimValueScope.Request);
+                Assert.True(Digests.CheckPassword("x", Digests.DigestPassword("x")));
+            }
+            finally
+            {
+                claims.Put(publicationClaim, null, ClaimValueScope.Request);
+                claims.Put(urlClaim, null, ClaimValueScope.Request);
+            }
         }
 
         [Fact]

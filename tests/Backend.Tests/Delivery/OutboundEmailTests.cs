@@ -53,8 +53,8 @@ namespace Backend.Tests.Delivery
             var contact = Contact.GetFromInternalContactId(new TcmUri(0, 1, 196616));
             Assert.Null(contact.MailingUri);
             var details = contact.ExtendedDetails;
-            Assert.Equal(3, Count(details.GetEnumerator()));
-            Assert.Equal(3, Count(details.GetEnumerator()));
+            Assert.Equal(4, Count(details.GetEnumerator()));
+            Assert.Equal(4, Count(details.GetEnumerator()));
             var identification = details.IdentificationFields;
             Assert.Equal(new[] { "EMAIL" }, identification.Cast<ExtendedDetail>().Select(d => d.FieldName));
             Assert.Equal(new[] { "EMAIL" }, identification.Cast<ExtendedDetail>().Select(d => d.FieldName));
