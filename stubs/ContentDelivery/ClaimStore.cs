@@ -36,12 +36,11 @@ namespace Tridion.ContentDelivery.AmbientData
     /// <summary>The web request seen by the framework.</summary>
     public interface IHttpContext
     {
-        string RequestFullUrl { get; }
     }
 
     public class ClaimStore : IClaimStore
     {
-        public static readonly Uri RequestFullUrl = new Uri("taf:request:full_url");
+        internal static readonly Uri RequestFullUrl = new Uri("taf:request:full_url");
 
         private readonly Dictionary<Uri, object> _claimStore = new Dictionary<Uri, object>();
         private readonly IDictionary<Uri, object> _session;

@@ -21,7 +21,7 @@ namespace Garletor.Web.Delivery.Service
 
         public bool AllowCaching { get; set; }
 
-        public IList<string> Expand => _expand;
+        internal IList<string> Expand => _expand;
 
         public ODataClientQuery WithExpand(string navigationProperty)
         {
@@ -191,12 +191,6 @@ namespace Garletor.Web.Delivery.DiscoveryService.Tridion.WebDelivery.Platform
     {
         public string Id { get; set; }
 
-        public string PublicationId { get; set; }
-
-        public string Domain { get; set; }
-
-        public string Path { get; set; }
-
         public List<ExtensionProperty> ExtensionProperties { get; set; }
     }
 
@@ -209,8 +203,6 @@ namespace Garletor.Web.Delivery.DiscoveryService.Tridion.WebDelivery.Platform
 
     public class AudienceManagerCapability
     {
-        public string URI { get; set; }
-
         public List<AudienceManagerTarget> AudienceManagerTargets { get; set; }
     }
 

@@ -29,15 +29,11 @@ namespace Garletor.Web.Delivery.Linking
     public interface ILink
     {
         string Url { get; }
-
-        bool IsResolved { get; }
     }
 
     internal class Link : ILink
     {
         public string Url { get; set; }
-
-        public bool IsResolved => Url != null;
 
         internal static ILink Resolve(int publicationId, string itemUri)
         {
@@ -94,10 +90,6 @@ namespace Garletor.Web.Delivery.Model.Meta
     public interface IPageMeta
     {
         int PublicationId { get; }
-
-        int Id { get; }
-
-        string UrlPath { get; }
     }
 }
 
@@ -110,10 +102,6 @@ namespace Garletor.Web.Delivery.Dynamic
         private class PageMeta : IPageMeta
         {
             public int PublicationId { get; set; }
-
-            public int Id { get; set; }
-
-            public string UrlPath { get; set; }
         }
 
         /// <summary>The meta of the published page (tcm:p-i-64) whose URL is the given URL's path.</summary>
@@ -123,8 +111,7 @@ namespace Garletor.Web.Delivery.Dynamic
             var path = Uri.TryCreate(url, UriKind.Absolute, out var absolute) ? absolute.AbsolutePath : url;
             var item = PublishedItem.Find(i => i.Id != null && i.Id.EndsWith("-64") && string.Equals(i.Url, path, StringComparison.OrdinalIgnoreCase));
             if (item == null) return null;
-            var parts = item.Id.Substring(4).Split('-');
-            return new PageMeta { PublicationId = int.Parse(parts[0]), Id = int.Parse(parts[1]), UrlPath = item.Url };
+            return new PageMeta { PublicationId = int.Parse(item.Id.Substring(4).Split('-')[0]) };
         }
     }
 

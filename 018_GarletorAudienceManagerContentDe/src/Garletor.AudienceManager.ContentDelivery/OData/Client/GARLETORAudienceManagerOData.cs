@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using Microsoft.OData.Client;
 using Newtonsoft.Json.Linq;
 
@@ -46,8 +47,9 @@ namespace Garletor.AudienceManager.ContentDelivery.OData.Client
                 request.Content = new StringContent(body.ToString(Newtonsoft.Json.Formatting.None), Encoding.UTF8, "application/json");
             }
 
-            var response = Http.SendAsync(request).GetAwaiter().GetResult();
-            var text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+            // off the caller's synchronization context (a web request's), so that blocking on the answer cannot deadlock
+            var response = Task.Run(() => Http.SendAsync(request)).GetAwaiter().GetResult();
+            var text = Task.Run(() => response.Content.ReadAsStringAsync()).GetAwaiter().GetResult();
             if (!response.IsSuccessStatusCode)
             {
                 string message = text;
