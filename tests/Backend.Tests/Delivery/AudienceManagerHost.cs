@@ -17,7 +17,8 @@ namespace Backend.Tests.Delivery
   ""PublicationMapping"": [ { ""Id"": ""5"", ""ExtensionProperties"": [ { ""Key"": ""AudienceManager-SynchronizationTarget"", ""Value"": ""Default"" } ] } ],
   ""AudienceManagerCapability"": [ { ""AudienceManagerTargets"": [ { ""Name"": ""Default"", ""URI"": """ + server.ServiceUri + @""" } ] } ],
   ""PublishedItem"": [ { ""Id"": ""tcm:5-30-64"", ""Url"": ""/offers/index.html"" }, { ""Id"": ""tcm:5-20"", ""Url"": ""/offers/index.html"" },
-                         { ""Id"": ""tcm:6-40-64"", ""Url"": ""/six/index.html"" } ]
+                         { ""Id"": ""tcm:6-40-64"", ""Url"": ""/six/index.html"" },
+                         { ""Id"": ""tcm:5-50"", ""Url"": ""/media/brochure.pdf"" } ]
 }");
             return server;
         });

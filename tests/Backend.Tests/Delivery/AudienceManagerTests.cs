@@ -148,10 +148,12 @@ namespace Backend.Tests.Delivery
             Assert.Equal("/images/open.gif", AmTracking.TrackOpen("1.7"));
             Assert.Equal("http://shop.example.org/offer", AmTracking.TrackLink("1.7.1"));
             Assert.Equal("/offers/index.html", AmTracking.TrackLink("1.7.2"));
+            Assert.Equal("/media/brochure.pdf", AmTracking.TrackBinary("1.7.4"));
             lock (server.TrackedActions)
             {
                 Assert.Contains(server.TrackedActions, a => a.Action == 0 && a.ContactId == 1 && a.MailingId == 7);
                 Assert.Contains(server.TrackedActions, a => a.Action == 1 && a.LinkId == 2);
+                Assert.Contains(server.TrackedActions, a => a.Action == 2 && a.LinkId == 4);
             }
         }
 
