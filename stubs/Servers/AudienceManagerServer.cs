@@ -15,7 +15,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -40,7 +39,7 @@ namespace Servers
             public string Code { get; }
         }
 
-        private readonly HttpListener _listener = new HttpListener();
+        private HttpStandIn _http;
         private JObject _structure;
         private readonly List<JObject> _contacts = new List<JObject>();
         private JArray _segments, _mailings;
@@ -74,37 +73,18 @@ namespace Servers
             };
             server._contacts.AddRange(((JArray)data["Contacts"] ?? new JArray()).Cast<JObject>());
             server._nextId = server._contacts.Select(c => (int)c["internalId"]).DefaultIfEmpty(0).Max() + 1;
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            server._listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server._listener.Start();
-            server.ServiceUri = new Uri("http://127.0.0.1:" + port + "/am.svc/");
-            new Thread(server.Serve) { IsBackground = true }.Start();
+            server._http = HttpStandIn.Start(port, server.Handle);
+            server.ServiceUri = new Uri(server._http.BaseUrl + "am.svc/");
             return server;
         }
 
-        public void Stop() => _listener.Close();
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
+        public void Stop() => _http.Stop();
 
         private void Handle(HttpListenerContext context)
         {
             var response = context.Response;
             JObject answer;
+            var status = 200;
             try
             {
                 string text;
@@ -118,13 +98,10 @@ namespace Servers
             catch (Exception ex)
             {
                 var failure = ex as Failure;
-                response.StatusCode = failure != null ? 400 : 500;
+                status = failure != null ? 400 : 500;
                 answer = new JObject { ["error"] = new JObject { ["code"] = failure?.Code ?? "", ["message"] = ex.Message } };
             }
-            var bytes = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));
-            response.ContentType = "application/json";
-            response.OutputStream.Write(bytes, 0, bytes.Length);
-            response.Close();
+            HttpStandIn.Json(response, status, answer);
         }
 
         private JToken Dispatch(string operation, JObject p)

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -25,7 +24,7 @@ namespace Servers
 {
     public class BrightcoveServer
     {
-        private readonly HttpListener listener = new HttpListener();
+        private HttpStandIn http;
         private readonly Dictionary<string, DateTime> tokens = new Dictionary<string, DateTime>();
         private JObject data;
         private string dataFolder;
@@ -51,39 +50,13 @@ namespace Servers
         {
             data = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(dataFile), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
             dataFolder = Path.GetDirectoryName(Path.GetFullPath(dataFile));
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseUri = "http://127.0.0.1:" + port;
-            listener.Prefixes.Add(BaseUri + "/");
-            listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            http = HttpStandIn.Start(port, Handle);
+            BaseUri = http.BaseUrl.TrimEnd('/');
         }
 
         public void Stop()
         {
-            listener.Close();
-        }
-
-        private void Listen()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
+            http.Stop();
         }
 
         private void Handle(HttpListenerContext context)
@@ -93,21 +66,11 @@ namespace Servers
             {
                 var status = 200;
                 var body = Route(context.Request, ref status, out var bytes, out var contentType);
-                response.StatusCode = status;
-                response.ContentType = contentType ?? "application/json";
-                bytes = bytes ?? Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
-                response.ContentLength64 = bytes.Length;
-                response.OutputStream.Write(bytes, 0, bytes.Length);
+                HttpStandIn.Write(response, status, contentType ?? "application/json", bytes ?? Encoding.UTF8.GetBytes(body.ToString(Formatting.None)));
             }
             catch (Exception ex)
             {
-                response.StatusCode = 500;
-                var bytes = Encoding.UTF8.GetBytes(Error("SERVER_ERROR", ex.Message).ToString());
-                response.OutputStream.Write(bytes, 0, bytes.Length);
-            }
-            finally
-            {
-                response.Close();
+                HttpStandIn.Write(response, 500, Error("SERVER_ERROR", ex.Message).ToString());
             }
         }
 

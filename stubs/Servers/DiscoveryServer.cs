@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -19,7 +18,7 @@ namespace Servers
 {
     public class DiscoveryServer
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private HttpStandIn _http;
         private readonly JObject _data = new JObject();
         private readonly HashSet<string> _tokens = new HashSet<string>();
 
@@ -42,17 +41,8 @@ namespace Servers
         {
             var server = new DiscoveryServer();
             server.Load(dataFile);
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            server._listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server._listener.Start();
-            server.ServiceUri = new Uri("http://127.0.0.1:" + port + "/discovery.svc");
-            new Thread(server.Serve) { IsBackground = true }.Start();
+            server._http = HttpStandIn.Start(port, server.Handle);
+            server.ServiceUri = new Uri(server._http.BaseUrl + "discovery.svc");
             return server;
         }
 
@@ -70,18 +60,7 @@ namespace Servers
             }
         }
 
-        public void Stop() => _listener.Close();
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
+        public void Stop() => _http.Stop();
 
         private void Handle(HttpListenerContext context)
         {
@@ -103,20 +82,11 @@ namespace Servers
                     else
                         body = Query(path.Substring(path.LastIndexOf('/') + 1), ref status);
                 }
-                var bytes = Encoding.UTF8.GetBytes(body.ToString(Newtonsoft.Json.Formatting.None));
-                response.StatusCode = status;
-                response.ContentType = "application/json";
-                response.OutputStream.Write(bytes, 0, bytes.Length);
+                HttpStandIn.Json(response, status, body);
             }
             catch (Exception ex)
             {
-                response.StatusCode = 500;
-                var bytes = Encoding.UTF8.GetBytes(ex.Message);
-                response.OutputStream.Write(bytes, 0, bytes.Length);
-            }
-            finally
-            {
-                response.Close();
+                HttpStandIn.Write(response, 500, ex.Message);
             }
         }
 

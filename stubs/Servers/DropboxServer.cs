@@ -15,7 +15,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -32,7 +31,7 @@ namespace Servers
             { ".paper", "md" }, { ".gdoc", "docx" }, { ".gsheet", "xlsx" }, { ".gslides", "pptx" }
         };
 
-        private readonly HttpListener _listener = new HttpListener();
+        private HttpStandIn _http;
         private readonly Dictionary<string, DateTime> _accessTokens = new Dictionary<string, DateTime>();
         private readonly HashSet<string> _refreshTokens = new HashSet<string>();
         private readonly Dictionary<string, string> _codes = new Dictionary<string, string>();
@@ -77,21 +76,12 @@ namespace Servers
         {
             var server = new DropboxServer { Root = Path.GetFullPath(folder) };
             Directory.CreateDirectory(server.Root);
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            server._listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server._listener.Start();
-            server.BaseUri = new Uri("http://127.0.0.1:" + port + "/");
-            new Thread(server.Serve) { IsBackground = true }.Start();
+            server._http = HttpStandIn.Start(port, server.Handle);
+            server.BaseUri = new Uri(server._http.BaseUrl);
             return server;
         }
 
-        public void Stop() => _listener.Close();
+        public void Stop() => _http.Stop();
 
         /// <summary>Issues an access token that lives TokenLifetime (or the given lifetime).</summary>
         public string AddAccessToken(string token = null, TimeSpan? lifetime = null)
@@ -110,17 +100,6 @@ namespace Servers
 
         private static string NewToken(string prefix) => prefix + Guid.NewGuid().ToString("N");
 
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
         private void Handle(HttpListenerContext context)
         {
             var response = context.Response;
@@ -136,7 +115,6 @@ namespace Servers
             }
             catch (DropboxError e) { Error(response, e.Status, e.Summary, e.Tag); }
             catch (Exception e) { Error(response, 500, e.Message, "internal_error"); }
-            finally { try { response.Close(); } catch (Exception) { } }
         }
 
         private void Files(HttpListenerContext context, string endpoint)
@@ -418,10 +396,8 @@ namespace Servers
 
         private static void Bytes(HttpListenerResponse response, byte[] body, string contentType, JObject result)
         {
-            response.ContentType = contentType;
             if (result != null) response.Headers["Dropbox-API-Result"] = result.ToString(Formatting.None);
-            response.ContentLength64 = body.Length;
-            response.OutputStream.Write(body, 0, body.Length);
+            HttpStandIn.Write(response, response.StatusCode, contentType, body);
         }
 
         private static void Error(HttpListenerResponse response, int status, string summary, string tag)

@@ -12,7 +12,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -22,7 +21,7 @@ namespace Servers
 {
     public class ExperienceServer
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private HttpStandIn _http;
         private JObject _data;
 
         /// <summary>The service address, e.g. http://127.0.0.1:port/ (the client adds /v1/query).</summary>
@@ -46,32 +45,12 @@ namespace Servers
         public static ExperienceServer Start(string dataFile, int port = 0)
         {
             var server = new ExperienceServer { _data = JObject.Parse(File.ReadAllText(dataFile)) };
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            server._listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server._listener.Start();
-            server.ServiceUri = new Uri("http://127.0.0.1:" + port + "/");
-            new Thread(server.Serve) { IsBackground = true }.Start();
+            server._http = HttpStandIn.Start(port, server.Handle);
+            server.ServiceUri = new Uri(server._http.BaseUrl);
             return server;
         }
 
-        public void Stop() => _listener.Close();
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
+        public void Stop() => _http.Stop();
 
         private void Handle(HttpListenerContext context)
         {
@@ -102,20 +81,11 @@ namespace Servers
                     status = 404;
                     body = new JObject { ["error"] = "not found: " + method + " " + path };
                 }
-                var bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
-                response.StatusCode = status;
-                response.ContentType = "application/json";
-                response.OutputStream.Write(bytes, 0, bytes.Length);
+                HttpStandIn.Json(response, status, body);
             }
             catch (Exception ex)
             {
-                response.StatusCode = 400;
-                var bytes = Encoding.UTF8.GetBytes(ex.Message);
-                response.OutputStream.Write(bytes, 0, bytes.Length);
-            }
-            finally
-            {
-                response.Close();
+                HttpStandIn.Write(response, 400, ex.Message);
             }
         }
 

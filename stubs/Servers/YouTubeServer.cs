@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -17,25 +16,16 @@ namespace Servers
 {
     public class YouTubeServer
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private HttpStandIn _http;
         private readonly JArray _videos;
         private readonly string _key;
 
-        public string BaseUrl { get; }
+        public string BaseUrl => _http.BaseUrl + "youtube/v3/";
 
-        private YouTubeServer(string dataFile, string key, int port)
+        private YouTubeServer(string dataFile, string key)
         {
             _videos = JArray.Parse(File.ReadAllText(dataFile));
             _key = key;
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseUrl = "http://127.0.0.1:" + port + "/youtube/v3/";
-            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
 
         public static void Run(string[] args)
@@ -48,37 +38,20 @@ namespace Servers
 
         public static YouTubeServer Start(string dataFile, string key, int port = 0)
         {
-            var server = new YouTubeServer(dataFile, key, port);
-            server._listener.Start();
-            new Thread(server.Serve) { IsBackground = true }.Start();
+            var server = new YouTubeServer(dataFile, key);
+            server._http = HttpStandIn.Start(port, server.Serve);
             return server;
         }
 
         public void Stop()
         {
-            _listener.Close();
+            _http.Stop();
         }
 
-        private void Serve()
+        private void Serve(HttpListenerContext context)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                var status = Answer(context.Request, out var answer);
-                var body = Encoding.UTF8.GetBytes(answer.ToString());
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json; charset=UTF-8";
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
+            var status = Answer(context.Request, out var answer);
+            HttpStandIn.Write(context.Response, status, "application/json; charset=UTF-8", Encoding.UTF8.GetBytes(answer.ToString()));
         }
 
         private int Answer(HttpListenerRequest request, out JToken answer)
