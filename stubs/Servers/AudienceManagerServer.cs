@@ -7,14 +7,14 @@
 // It creates, updates and finds contacts (by internal id, by identification keys = the values of the identification
 // fields in ordinal order, or by a tracking parameter "contactId.mailingItemId[.linkId]"), refuses a create whose
 // identification keys are taken, lists segments and a contact's segments, digests passwords (salted PBKDF2) and checks
-// them, and records the tracked actions (TrackedActions). Usage: Servers.exe audiencemanager <data.json> [port]
+// them, and records the tracked actions (TrackedActions). A contact is sent with every field of the structure.
+// Usage: Servers.exe audiencemanager <data.json> [port]
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -39,7 +39,7 @@ namespace Servers
             public string Code { get; }
         }
 
-        private readonly HttpListener _listener = new HttpListener();
+        private HttpStandIn _http;
         private JObject _structure;
         private readonly List<JObject> _contacts = new List<JObject>();
         private JArray _segments, _mailings;
@@ -73,37 +73,18 @@ namespace Servers
             };
             server._contacts.AddRange(((JArray)data["Contacts"] ?? new JArray()).Cast<JObject>());
             server._nextId = server._contacts.Select(c => (int)c["internalId"]).DefaultIfEmpty(0).Max() + 1;
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            server._listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server._listener.Start();
-            server.ServiceUri = new Uri("http://127.0.0.1:" + port + "/am.svc/");
-            new Thread(server.Serve) { IsBackground = true }.Start();
+            server._http = HttpStandIn.Start(port, server.Handle);
+            server.ServiceUri = new Uri(server._http.BaseUrl + "am.svc/");
             return server;
         }
 
-        public void Stop() => _listener.Close();
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
+        public void Stop() => _http.Stop();
 
         private void Handle(HttpListenerContext context)
         {
             var response = context.Response;
             JObject answer;
+            var status = 200;
             try
             {
                 string text;
@@ -117,13 +98,10 @@ namespace Servers
             catch (Exception ex)
             {
                 var failure = ex as Failure;
-                response.StatusCode = failure != null ? 400 : 500;
+                status = failure != null ? 400 : 500;
                 answer = new JObject { ["error"] = new JObject { ["code"] = failure?.Code ?? "", ["message"] = ex.Message } };
             }
-            var bytes = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));
-            response.ContentType = "application/json";
-            response.OutputStream.Write(bytes, 0, bytes.Length);
-            response.Close();
+            HttpStandIn.Json(response, status, answer);
         }
 
         private JToken Dispatch(string operation, JObject p)
@@ -206,6 +184,14 @@ namespace Servers
             }
             if (contact == null) throw new Failure("ContactDoesNotExist", "No contact with " + description + ".");
             contact = (JObject)contact.DeepClone();
+            var stored = ((JArray)contact["extendedDetails"] ?? new JArray()).OfType<JObject>().ToList();
+            contact["extendedDetails"] = new JArray(_structure["extendedDetails"].Select(field =>
+            {
+                var detail = (JObject)field.DeepClone();
+                var value = stored.FirstOrDefault(v => (string)v["fieldName"] == (string)field["fieldName"]);
+                foreach (var name in new[] { "stringValue", "integerValue", "decimalValue", "dateValue" }) detail[name] = value?[name]?.DeepClone();
+                return detail;
+            }));
             if (parsed != null) contact["mailingUri"] = MailingUri(parsed.MailingId);
             return contact;
         }
