@@ -1,6 +1,6 @@
 // Stand-in for the Topology Manager client's mappings, CD topologies, web applications and websites
 // (Tridion.TopologyManager.Client, the OData client of the Topology Manager, part of the Content Manager, a host
-// program) and for the few Microsoft.OData.Client types its interface names (the package is not served).
+// program); the Microsoft.OData.Client types its interface names are in stubs/OData.
 // In-process: one TopologyStore, loaded from the JSON file that the appSetting "TopologyManager.Data" names
 // (relative to the application's root). Without it the Topology Manager is unreachable: queries throw
 // InvalidOperationException as the OData client does. Added, updated and deleted mappings reach the store on
@@ -13,59 +13,6 @@ using System.IO;
 using System.Linq;
 using Microsoft.OData.Client;
 using Newtonsoft.Json.Linq;
-
-namespace Microsoft.OData.Client
-{
-    public enum SaveChangesOptions { None = 0, BatchWithSingleChangeset = 1, ContinueOnError = 2, ReplaceOnUpdate = 4 }
-
-    public class DataServiceResponse : IEnumerable<object>
-    {
-        private readonly List<object> _changes;
-
-        public DataServiceResponse(IEnumerable<object> changes)
-        {
-            _changes = changes.ToList();
-        }
-
-        public IEnumerator<object> GetEnumerator()
-        {
-            return _changes.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-    }
-
-    /// <summary>A deferred query: runs (and may fail) when enumerated.</summary>
-    public class DataServiceQuery<TElement> : IEnumerable<TElement>
-    {
-        private readonly Func<ISet<string>, IEnumerable<TElement>> _run;
-        private readonly HashSet<string> _expand;
-
-        public DataServiceQuery(Func<ISet<string>, IEnumerable<TElement>> run, IEnumerable<string> expand = null)
-        {
-            _run = run;
-            _expand = new HashSet<string>(expand ?? new string[0]);
-        }
-
-        public DataServiceQuery<TElement> Expand(string path)
-        {
-            return new DataServiceQuery<TElement>(_run, _expand.Concat(new[] { path }));
-        }
-
-        public IEnumerator<TElement> GetEnumerator()
-        {
-            return _run(_expand).GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-    }
-}
 
 namespace Tridion.TopologyManager.Client
 {
