@@ -251,7 +251,7 @@ namespace TemplateHost
             PublicationTarget target = new PublicationTarget(new TcmUri((string)data["id"] ?? "tcm:0-1-65537")) { Title = (string)data["title"] };
             target.TargetTypes.Add(new TargetType(new TcmUri("tcm:0-1-65538"))
             {
-                BusinessProcessType = data["businessProcessType"] == null ? null : new BusinessProcessType { Title = (string)data["businessProcessType"] },
+                BusinessProcessType = data["businessProcessType"] == null ? null : new BusinessProcessType(),
                 PreviewCapable = (bool?)data["previewCapable"] ?? false
             });
             if (data["siteEdit"] != null)

@@ -84,7 +84,6 @@ namespace Tridion.ContentManager.CommunicationManagement
     /// <summary>A Business Process Type of the Topology Manager, set on a Target Type.</summary>
     public class BusinessProcessType
     {
-        public string Title { get; set; }
     }
 
     /// <summary>A Target Type (purpose) of a publication target.</summary>

@@ -3,11 +3,9 @@
 // application data. Plain objects holding what the host (the template host example, the tests) sets.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using System.Xml.Serialization;
 
 namespace Tridion.ContentManager
 {
@@ -16,20 +14,13 @@ namespace Tridion.ContentManager
     {
         None = 0,
         Publication = 1,
-        Folder = 2,
-        StructureGroup = 4,
-        Schema = 8,
         Component = 16,
         ComponentTemplate = 32,
         Page = 64,
-        PageTemplate = 128,
-        TargetGroup = 256,
         Category = 512,
         Keyword = 1024,
         TemplateBuildingBlock = 2048,
         VirtualFolder = 8192,
-        PublicationTarget = 65537,
-        TargetType = 65538,
         MultimediaType = 65544,
         User = 65552,
         Group = 65568
@@ -174,14 +165,9 @@ namespace Tridion.ContentManager
 
         public T GetAs<T>() where T : class
         {
-            string xml = Encoding.UTF8.GetString(_applicationData.Data);
-            if (typeof(T) == typeof(XmlElement))
-            {
-                XmlDocument document = new XmlDocument();
-                document.LoadXml(xml);
-                return document.DocumentElement as T;
-            }
-            return (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml));
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(Encoding.UTF8.GetString(_applicationData.Data));
+            return document.DocumentElement as T;
         }
     }
 }

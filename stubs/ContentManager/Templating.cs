@@ -47,17 +47,10 @@ namespace Tridion.ContentManager.Templating
     /// <summary>The type of a package item.</summary>
     public class ContentType
     {
-        public static readonly ContentType Text = new ContentType("text/plain");
-        public static readonly ContentType Html = new ContentType("text/html");
-        public static readonly ContentType Page = new ContentType("tridion/page");
-        public static readonly ContentType Component = new ContentType("tridion/component");
-
-        private ContentType(string mimeType)
-        {
-            MimeType = mimeType;
-        }
-
-        public string MimeType { get; private set; }
+        public static readonly ContentType Text = new ContentType();
+        public static readonly ContentType Html = new ContentType();
+        public static readonly ContentType Page = new ContentType();
+        public static readonly ContentType Component = new ContentType();
     }
 
     /// <summary>An item in the package: a string, or a Content Manager item given by its URI.</summary>
@@ -65,14 +58,12 @@ namespace Tridion.ContentManager.Templating
     {
         private string _content;
 
-        internal Item(ContentType contentType, string content, TcmUri tcmUri)
+        internal Item(string content, TcmUri tcmUri)
         {
-            ContentType = contentType;
             _content = content;
             TcmUri = tcmUri;
         }
 
-        public ContentType ContentType { get; private set; }
         internal TcmUri TcmUri { get; private set; }
 
         public string GetAsString()
@@ -99,12 +90,12 @@ namespace Tridion.ContentManager.Templating
 
         public Item CreateStringItem(ContentType contentType, string value)
         {
-            return new Item(contentType, value, null);
+            return new Item(value, null);
         }
 
         public Item CreateTridionItem(ContentType contentType, IdentifiableObject identifiableObject)
         {
-            return new Item(contentType, identifiableObject.Id.ToString(), identifiableObject.Id);
+            return new Item(identifiableObject.Id.ToString(), identifiableObject.Id);
         }
 
         public void PushItem(string name, Item item)
@@ -351,11 +342,6 @@ namespace Tridion.ContentManager.Templating.Assembly
     {
         public TcmTemplateParameterSchemaAttribute(string parameterSchemaUri, string helpPage)
         {
-            ParameterSchemaUri = parameterSchemaUri;
-            HelpPage = helpPage;
         }
-
-        public string ParameterSchemaUri { get; private set; }
-        public string HelpPage { get; private set; }
     }
 }
