@@ -94,9 +94,9 @@ namespace YouTubeEclProvider
 					this.Tags = videoElement.Element("snippet").Elements("tags").Select(s => s.Value).ToList();
 					this.CategoryId = videoElement.Element("snippet").Element("categoryId").Value;
 
-					YouTube.GetYouTubeResponse($"videos?part=contentDetails,statistics&id={this.Identity.Id}&fields=items(contentDetails/duration,statistics(commentCount,likeCount,viewCount))", null);
-					this.Duration = GetDuration(videoElement);
-					this.Statistics = new YouTubeVideoStatistics(GetNumberOfLikes(videoElement), GetNumberOfPlays(videoElement), GetNumberOfComments(videoElement));
+					var details = YouTube.GetYouTubeResponse($"videos?part=contentDetails,statistics&id={this.Identity.Id}&fields=items(contentDetails/duration,statistics(commentCount,likeCount,viewCount))", null).GetAwaiter().GetResult().Root;
+					this.Duration = GetDuration(details);
+					this.Statistics = new YouTubeVideoStatistics(GetNumberOfLikes(details), GetNumberOfPlays(details), GetNumberOfComments(details));
 				}
 
 				this.ThumbnailETag = videoElement.Element("etag").Value;
