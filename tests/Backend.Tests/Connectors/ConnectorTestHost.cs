@@ -19,23 +19,18 @@ namespace Backend.Tests.Connectors
     {
         public const string NamespaceId = "test";
 
-        private ConnectorTestHost(IConnector connector, StringWriter log)
+        private ConnectorTestHost(IConnector connector)
         {
             Connector = connector;
-            Log = log;
         }
 
         public IConnector Connector { get; }
 
-        /// <summary>What the connector logged (Debug and up).</summary>
-        public StringWriter Log { get; }
-
         public static async Task<ConnectorTestHost> StartAsync<TConnector>(IDictionary<string, object> configuration,
             params IConnectorManagerCapability[] hostCapabilities) where TConnector : IConnector
         {
-            var log = new StringWriter();
-            var connector = await Host.StartAsync(typeof(TConnector), NamespaceId, configuration, new HostLogger(ConnectorLogLevel.Debug, log), hostCapabilities);
-            return new ConnectorTestHost(connector, log);
+            var connector = await Host.StartAsync(typeof(TConnector), NamespaceId, configuration, new HostLogger(ConnectorLogLevel.Debug, new StringWriter()), hostCapabilities);
+            return new ConnectorTestHost(connector);
         }
 
         /// <summary>The capability T, connector-wide (entityType null) or of an entity type; fails when the connector has none.</summary>

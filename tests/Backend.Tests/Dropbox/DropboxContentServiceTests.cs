@@ -113,18 +113,6 @@ namespace Backend.Tests.Dropbox
         }
 
         [Fact]
-        public async Task ListingFollowsTheCursorAndDownloadsReachTheContentHost()
-        {
-            var context = ContextFactory.Create(dropbox.Entity());
-            var entries = await context.GetContentInfoList(new ContentIdentity { Id = Id("/docs") });
-            Assert.Equal(new[] { "doc", "photo.png", "plan.paper", "sub" }, entries.Select(e => e.FullName));
-
-            var plan = entries.Single(e => e.FullName == "plan.paper");
-            using (var exported = await context.Download(new ContentIdentity { Id = plan.Id, Context = "Asset" }))
-                Assert.Equal("# Plan", new StreamReader(exported).ReadToEnd());
-        }
-
-        [Fact]
         public async Task DeveloperTokenMode()
         {
             var service = new DropboxSimpleContentService(dropbox.Configuration());

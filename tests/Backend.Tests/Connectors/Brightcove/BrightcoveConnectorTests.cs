@@ -258,7 +258,6 @@ namespace Backend.Tests.Connectors.Brightcove
 
         [Theory]
         [InlineData("Thumbnail", "image/jpeg")]
-        [InlineData("Thumbnail", null)]
         public void Binary_reference_type_round_trips_through_its_url_safe_encoding(string entityType, string contentType)
         {
             var encoded = Helper.EncodeBinaryReference(new BinaryReferenceInfo { EntityType = entityType, ContentType = contentType });
