@@ -69,11 +69,6 @@ namespace Tridion.ConnectorFramework.Contracts
         /// <summary>
         /// A bundle of entities.
         /// </summary>
-        Bundle,
-
-        /// <summary>
-        /// A master entity.
-        /// </summary>
-        Master
+        Bundle
     }
 }
