@@ -34,8 +34,6 @@ namespace Garletor.Web.Delivery.Service
     public static class AsyncHelper
     {
         public static T RunSync<T>(Func<Task<T>> func) => Task.Run(func).GetAwaiter().GetResult();
-
-        public static void RunSync(Func<Task> func) => Task.Run(func).GetAwaiter().GetResult();
     }
 }
 

@@ -5,11 +5,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 
 namespace Microsoft.OData.Client
 {
-    public enum SaveChangesOptions { None = 0, BatchWithSingleChangeset = 1, ContinueOnError = 2, ReplaceOnUpdate = 4 }
+    public enum SaveChangesOptions { None = 0, BatchWithSingleChangeset = 1 }
 
     public class DataServiceResponse : IEnumerable<object>
     {
@@ -73,16 +72,13 @@ namespace Microsoft.OData.Client
     /// <summary>A request about to be sent; handlers may add headers.</summary>
     public class BuildingRequestEventArgs : EventArgs
     {
-        public BuildingRequestEventArgs(string method, Uri requestUri, IDictionary<string, string> headers)
+        public BuildingRequestEventArgs(Uri requestUri, IDictionary<string, string> headers)
         {
-            Method = method;
             RequestUri = requestUri;
             Headers = headers;
         }
 
-        public string Method { get; }
-
-        public Uri RequestUri { get; set; }
+        public Uri RequestUri { get; }
 
         public IDictionary<string, string> Headers { get; }
     }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Backend.Tests.SmartTarget
 {
-    /// <summary>S3: the Experience Optimization client's query string form and its tracking calls.</summary>
+    /// <summary>S3: the Experience Optimization client's query string form (its tracking calls run through the page tests).</summary>
     public class ExperienceClientTests
     {
         [Fact]
@@ -18,20 +18,6 @@ namespace Backend.Tests.SmartTarget
             Assert.Equal(new[] { "winter-sale", "gold-members" }, result.Promotions.Select(p => p.PromotionId));
             Assert.Equal(2, result.ItemsTotalCount);
             Assert.Equal("tcm:5-301", Assert.Single(result.Items).ComponentUriAsString);
-        }
-
-        [Fact]
-        public void TrackingNeedsExperimentDimensions()
-        {
-            var server = ExperienceHost.Server;
-            var client = new ExperienceOptimizationClient();
-            Assert.False(client.TrackView(null, new AnalyticsMetaData()));
-            Assert.True(client.TrackConversion(new ExperimentDimensions { ExperimentId = "client-test", ChosenVariant = 1 }, new AnalyticsMetaData { { "Client-ID", "c1" } }));
-            lock (server.Events)
-            {
-                Assert.Contains(server.Events, e => (string)e["eventType"] == "Conversion" && (string)e["experimentDimensions"]["experimentId"] == "client-test"
-                                                    && (string)e["metadata"]["Client-ID"] == "c1");
-            }
         }
     }
 }

@@ -14,11 +14,8 @@ namespace Tridion.SmartTarget.Query
                           DateTime startDate, DateTime endDate, bool visible, IEnumerable<Item> items)
             : base(promotionId, instanceId, name, title, slogan, regions, visible, items)
         {
-            StartDate = startDate;
             EndDate = endDate;
         }
-
-        public DateTime StartDate { get; protected set; }
 
         public DateTime EndDate { get; protected set; }
 

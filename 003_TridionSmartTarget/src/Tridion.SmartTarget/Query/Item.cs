@@ -16,7 +16,6 @@ namespace Tridion.SmartTarget.Query
             Region = region;
             ComponentUri = componentUri;
             TemplateUri = templateUri;
-            RenderedContent = renderedContent;
             Attributes = attributes ?? new Dictionary<string, Attribute>();
         }
 
@@ -35,8 +34,6 @@ namespace Tridion.SmartTarget.Query
         public string ComponentUriAsString => ComponentUri?.ToString();
 
         public string TemplateUriAsString => TemplateUri?.ToString();
-
-        public string RenderedContent { get; protected set; }
 
         public Dictionary<string, Attribute> Attributes { get; protected set; }
 

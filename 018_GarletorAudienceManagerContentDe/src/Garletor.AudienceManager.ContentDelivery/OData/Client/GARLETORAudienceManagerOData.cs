@@ -30,7 +30,7 @@ namespace Garletor.AudienceManager.ContentDelivery.OData.Client
         internal JToken Send(HttpMethod method, string relativeUri, JObject body)
         {
             var headers = new Dictionary<string, string> { { "Accept", "application/json" }, { "OData-Version", "4.0" } };
-            var args = new BuildingRequestEventArgs(method.Method, new Uri(BaseUri, relativeUri), headers);
+            var args = new BuildingRequestEventArgs(new Uri(BaseUri, relativeUri), headers);
             var handler = BuildingRequest;
             if (handler != null)
             {
