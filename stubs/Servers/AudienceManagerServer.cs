@@ -30,7 +30,6 @@ namespace Servers
             public int ContactId { get; set; }
             public int MailingId { get; set; }
             public int? LinkId { get; set; }
-            public DateTime Time { get; set; }
         }
 
         private class Failure : Exception
@@ -281,7 +280,6 @@ namespace Servers
                        ?? throw new Failure("InvalidTrackingParameter", "No link " + tracked.LinkId + " in mailing " + tracked.MailingId + ".");
             }
             tracked.Action = action;
-            tracked.Time = DateTime.UtcNow;
             lock (TrackedActions) TrackedActions.Add(tracked);
             return new JObject { ["linkUrl"] = (string)link?["linkUrl"], ["linkItemId"] = (string)link?["linkItemId"] };
         }
