@@ -154,7 +154,6 @@ namespace Servers
             {
                 ["promotions"] = promotions,
                 ["items"] = new JArray((maxSize > 0 ? items.Take(maxSize) : items).Select(i => ItemJson(i, null))),
-                ["attributeTypes"] = new JArray(),
                 ["itemsTotalCount"] = items.Count
             };
         }
