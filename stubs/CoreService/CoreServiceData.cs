@@ -89,7 +89,6 @@ namespace Tridion.ContentManager.CoreService.Client
     public class SchemaData : RepositoryLocalObjectData
     {
         public string NamespaceUri { get; set; }
-        public string Xsd { get; set; }
     }
 
     public class SchemaFieldsData

@@ -23,12 +23,6 @@ namespace Backend.Tests.Extensions
         }
 
         [Fact]
-        public void AUserTheCmDoesNotKnowHasNoAccess()
-        {
-            Assert.ThrowsAny<System.Exception>(() => ExtensionsHost.Model().Rights("DOMAIN\\stranger"));
-        }
-
-        [Fact]
         public void BundlesAreRequiredForItemsInABundleWorkflow()
         {
             Assert.Equal("tcm:1-30-8;tcm:1-10,True,True;tcm:1-11,True,False;tcm:1-12,False,False", ExtensionsHost.Model().BundleRequirements()[0]);

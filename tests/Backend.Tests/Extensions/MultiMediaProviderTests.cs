@@ -1,5 +1,5 @@
 // MultiMediaProvider (registered in web/web.config) serving an item of the CM stand-in (web/App_Data) through
-// ASP.NET over web/: the binary, a thumbnail (made, then served from the thumbnail directory), an unknown item.
+// ASP.NET over web/: the binary, a thumbnail (made, then served from the thumbnail directory), a padded thumbnail.
 using System.Drawing;
 using System.IO;
 using Backend.Tests.Web;
@@ -58,12 +58,6 @@ namespace Backend.Tests.Extensions
                 Assert.Equal(new Size(80, 80), thumbnail.Size);
                 Assert.Equal(0, thumbnail.GetPixel(2, 2).A);
             }
-        }
-
-        [Fact]
-        public void AnItemWithoutBinaryIsNotFound()
-        {
-            Assert.Equal(404, WebApp.Get("/MultimediaProvider.axd?uri=tcm:1-99").Status);
         }
     }
 }

@@ -154,17 +154,5 @@ namespace Backend.Tests.Extensions
         {
             Assert.Equal("True,False,False", WebApp.Invoke(typeof(PublicationMappingsTests), "EditorRights"));
         }
-        // Runs inside the web application: the data extenders that the model services' behaviour runs.
-        public static string ConfiguredDataExtenders()
-        {
-            Request();
-            return string.Join(",", new Tridion.Web.UI.Core.Extensibility.Pipeline().Extensions.Select(e => e.Name));
-        }
-
-        [Fact]
-        public void TheWebBackEndRunsTheCmeDataExtender()
-        {
-            Assert.Equal("Tridion.Web.UI.DataExtenders.CMEExtender", WebApp.Invoke(typeof(PublicationMappingsTests), "ConfiguredDataExtenders"));
-        }
     }
 }

@@ -50,10 +50,11 @@ namespace Backend.Tests.Web
             Assert.Contains(".ribbontoolbar { border-bottom", css.Text);
             Assert.Contains(".deck > .body > .page.selected", css.Text);
             Assert.Contains(".splitter.vertical", css.Text);
+            Assert.True(css.Text.IndexOf("/* Core styles */") < css.Text.IndexOf("/* Sample editor theme */"));
             var js = WebApp.Get(EditorPage + "?mode=js");
             Assert.Equal(200, js.Status);
             Assert.Contains("$config.CurrentView = \"editors_sample_views_default_aspx\"", js.Text);
-            Assert.Contains("Sample.Commands.Refresh = function", js.Text);
+            Assert.Contains("$commands.registerCommand(\"Refresh\", new Sample.Commands.Refresh);", js.Text);
             // the controls' scripts are core resources: the core bundle serves them, the page bundle leaves them out
             Assert.DoesNotContain("Tridion.Controls.RibbonButton = function", js.Text);
             // the added ribbon button's extension resources come with the page
@@ -65,12 +66,13 @@ namespace Backend.Tests.Web
         }
 
         [Fact]
-        public void ResourcesPageGivesTheControlsOwnResources()
+        public void ResourcesPageGivesTheControlsOwnResourcesAnd304()
         {
             var r = WebApp.Get("/Core/Controls/DrilldownListIFrame.aspx?mode=css");
             Assert.Equal(200, r.Status);
             Assert.Contains("table.list .drilldown", r.Text);
             Assert.DoesNotContain(".ribbontoolbar", r.Text);
+            Assert.Equal(304, WebApp.Get("/Core/Controls/DrilldownListIFrame.aspx", "If-Modified-Since: " + System.DateTime.UtcNow.ToString("R")).Status);
         }
 
         [Fact]

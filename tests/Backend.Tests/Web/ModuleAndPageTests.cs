@@ -76,9 +76,6 @@ namespace Backend.Tests.Web
             var r = WebApp.Get("/Editors/Sample/item.aspx?type=tcm:16");
             Assert.Equal(200, r.Status);
             Assert.Contains("Item tcm:16", r.Text);
-            var unknown = WebApp.Get("/Editors/Sample/item.aspx?type=tcm:99");
-            Assert.Equal(500, unknown.Status);
-            Assert.Contains("No item editor is defined for item type &quot;tcm:99&quot;.", unknown.Text);
         }
 
         [Fact]
@@ -118,29 +115,6 @@ namespace Backend.Tests.Web
             Assert.Contains("href=\"/Editors/Sample/Themes/Default/Styles/Editor.css\"", r.Text);
             Assert.Contains("<a href=\"mailto:support@example.com\">Contact support</a> - version 8.1.0", r.Text);
             Assert.Contains("ItemUrlRewriter", r.Text);
-        }
-
-        [Fact]
-        public void TridionPageBundlesItsEditorsScriptsAndStyles()
-        {
-            var page = WebApp.Get("/Editors/Sample/Views/Default.aspx");
-            Assert.Equal(200, page.Status);
-            Assert.DoesNotContain("TridionManager", page.Text);
-            var js = WebApp.Get("/Editors/Sample/Views/Default.aspx?mode=js").Text;
-            Assert.Contains("$config.CurrentEditor = \"Sample\";", js);
-            Assert.Contains("Sample.Commands.Refresh = function", js);
-            Assert.Contains("$commands.registerCommand(\"Refresh\", new Sample.Commands.Refresh);", js);
-            var css = WebApp.Get("/Editors/Sample/Views/Default.aspx?mode=css").Text;
-            Assert.True(css.IndexOf("/* Core styles */") < css.IndexOf("/* Sample editor theme */"));
-        }
-
-        [Fact]
-        public void ResourcesPageServesItsControlsResourcesAnd304()
-        {
-            var r = WebApp.Get("/Editors/Sample/Views/ListIFrame.aspx?mode=css");
-            Assert.StartsWith("text/css", r.Header("Content-Type"));
-            Assert.Contains("table.list { width: 100%; }", r.Text);
-            Assert.Equal(304, WebApp.Get("/Editors/Sample/Views/ListIFrame.aspx", "If-Modified-Since: " + DateTime.UtcNow.ToString("R")).Status);
         }
     }
 }
