@@ -32,6 +32,7 @@ namespace Tridion.ContentManager.CoreService.Client
         public readonly Dictionary<string, string> ProcessDefinitions = new Dictionary<string, string>();
         public readonly Dictionary<string, List<JObject>> Bundles = new Dictionary<string, List<JObject>>();
         public readonly List<string> DirectoryServiceNames = new List<string>();
+        public readonly List<TridionLanguageInfo> Languages = new List<TridionLanguageInfo>();
         public string ApiVersion = "8.1.0";
 
         /// <summary>The store of this application: loaded on first use from the appSetting "ContentManager.Data".</summary>
@@ -76,6 +77,7 @@ namespace Tridion.ContentManager.CoreService.Client
             }
             store.PublishedItems.AddRange((json["Published"] ?? new JArray()).Values<string>());
             store.DirectoryServiceNames.AddRange((json["DirectoryServices"] ?? new JArray()).Values<string>());
+            store.Languages.AddRange((json["Languages"] ?? new JArray()).ToObject<List<TridionLanguageInfo>>());
             foreach (var schema in (json["VirtualFolderTypeSchemas"] as JObject ?? new JObject()).Properties())
             {
                 store.VirtualFolderTypeSchemas[schema.Name] = (string)schema.Value;
@@ -311,7 +313,7 @@ namespace Tridion.ContentManager.CoreService.Client
 
         public TridionLanguageInfo[] GetTridionLanguages()
         {
-            return new[] { new TridionLanguageInfo { LanguageId = 1033, NativeName = "English" } };
+            return _store.Languages.ToArray();
         }
     }
 

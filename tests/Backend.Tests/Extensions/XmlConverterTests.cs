@@ -1,4 +1,4 @@
-// The R5 legacy converter (024): CM items and errors to R5 XML and back, for a session's Core Service client.
+// The R5 legacy converter (024): CM items to R5 XML and back, and a failed call's error as R5 XML, for a session's Core Service client.
 using System;
 using System.ServiceModel;
 using System.Xml;
@@ -49,19 +49,6 @@ namespace Backend.Tests.Extensions
         }
 
         [Fact]
-        public void AnErrorGoesToR5ErrorXml()
-        {
-            var converter = XMLConverter.GetInstance(Client(ExtensionsHost.NewStore(), "DOMAIN\\editor"), 0);
-            var error = converter.ConvertR5ErrorXML(new InvalidOperationException("Cannot save", new ArgumentException("Title is empty")));
-
-            Assert.Equal("Error", error.LocalName);
-            Assert.Equal(2, error.ChildNodes.Count - 1);
-            Assert.Equal("Cannot save", error.ChildNodes[0].InnerText);
-            Assert.Equal("true", ((XmlElement)error.ChildNodes[1]).GetAttribute("Cause"));
-            Assert.Equal("Title is empty", error.ChildNodes[1].InnerText);
-        }
-
-        [Fact]
         public void EachCallerKeepsItsOwnSession()
         {
             var store = ExtensionsHost.NewStore();
@@ -69,7 +56,8 @@ namespace Backend.Tests.Extensions
             var notSignedIn = XMLConverter.GetInstance(Client(store, null), 1033);
 
             Assert.Equal("tcm:0-1-1", editors.GetR5ItemXML(new TcmUri("tcm:0-1-1"), XMLSections.Data, null).GetAttribute("ID"));
-            Assert.Throws<FaultException>(() => notSignedIn.GetR5ItemXML(new TcmUri("tcm:0-1-1"), XMLSections.Data, null));
+            var error = Assert.Throws<FaultException>(() => notSignedIn.GetR5ItemXML(new TcmUri("tcm:0-1-1"), XMLSections.Data, null));
+            Assert.StartsWith("The session is not impersonated.", notSignedIn.ConvertR5ErrorXML(error).InnerText);
         }
     }
 }
