@@ -3,7 +3,8 @@
 // StreamDownloadClient) and the Core Service 2010 proxy www.dorlelia.com.ContentManager.R6
 // (SessionAwareCoreService2010Client, ApplicationData). In-process: every client works on one ContentManagerStore,
 // loaded from the JSON file that the appSetting "ContentManager.Data" names (relative to the application's root),
-// which holds the CM's users, items, binaries and application data; what the calls save is kept in the store.
+// which holds the CM's users, items, binaries, application data, items' versions and processes' activities; what the
+// calls save is kept in the store.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -31,6 +32,8 @@ namespace Tridion.ContentManager.CoreService.Client
         public readonly Dictionary<string, string> VirtualFolderTypeSchemas = new Dictionary<string, string>();
         public readonly Dictionary<string, string> ProcessDefinitions = new Dictionary<string, string>();
         public readonly Dictionary<string, List<JObject>> Bundles = new Dictionary<string, List<JObject>>();
+        public readonly Dictionary<string, List<JObject>> Versions = new Dictionary<string, List<JObject>>();
+        public readonly Dictionary<string, List<JObject>> Activities = new Dictionary<string, List<JObject>>();
         public readonly List<string> DirectoryServiceNames = new List<string>();
         public readonly List<TridionLanguageInfo> Languages = new List<TridionLanguageInfo>();
         public string ApiVersion = "8.1.0";
@@ -86,11 +89,18 @@ namespace Tridion.ContentManager.CoreService.Client
             {
                 store.ProcessDefinitions[process.Name] = (string)process.Value;
             }
-            foreach (var bundle in (json["Bundles"] as JObject ?? new JObject()).Properties())
-            {
-                store.Bundles[bundle.Name] = ((JArray)bundle.Value).Cast<JObject>().ToList();
-            }
+            LoadLists(json["Bundles"], store.Bundles);
+            LoadLists(json["Versions"], store.Versions);
+            LoadLists(json["Activities"], store.Activities);
             return store;
+        }
+
+        private static void LoadLists(JToken json, Dictionary<string, List<JObject>> lists)
+        {
+            foreach (var list in (json as JObject ?? new JObject()).Properties())
+            {
+                lists[list.Name] = ((JArray)list.Value).Cast<JObject>().ToList();
+            }
         }
 
         /// <summary>The user of this name; an empty name (nobody signed in in front of the stand-in) gets the first user.</summary>
@@ -125,6 +135,7 @@ namespace Tridion.ContentManager.CoreService.Client
         IdentifiableObjectData Read(string id, ReadOptions readOptions);
         IdentifiableObjectData[] GetSystemWideList(SystemWideListFilterData filter);
         XElement GetListXml(string id, SubjectRelatedListFilterData filter);
+        IdentifiableObjectData Save(IdentifiableObjectData data, ReadOptions readBackOptions);
         SchemaData GetVirtualFolderTypeSchema(string namespaceUri);
         AccessTokenData GetCurrentUser();
         AccessTokenData Impersonate(string userName);
@@ -256,19 +267,55 @@ namespace Tridion.ContentManager.CoreService.Client
         {
             var user = User;
             XNamespace tcm = "http://www.tridion.com/ContentManager/5.0";
-            var list = new XElement(tcm + "ListBundles");
-            List<JObject> bundles;
             lock (_store)
             {
-                if (filter is ContainingBundlesFilterData && _store.Bundles.TryGetValue(id, out bundles))
+                var items = filter as OrganizationalItemItemsFilterData;
+                if (items != null)
                 {
-                    foreach (var bundle in bundles)
+                    // an item's organizational item holds it; an item that none holds (publication, multimedia type) is under "tcm:0"
+                    var children = _store.Items.Values.Where(i => Parent(i) == id).ToList();
+                    var list = new XElement(tcm + "ListItems", new XAttribute(XNamespace.Xmlns + "tcm", tcm), new XAttribute("ID", id), new XAttribute("Managed", children.Aggregate(0, (managed, i) => managed | Type(i))));
+                    foreach (var item in children.Where(i => items.ItemTypes == null || items.ItemTypes.Contains((ItemType)Type(i))))
                     {
-                        list.Add(new XElement(tcm + "Item", bundle.Properties().Select(p => new XAttribute(p.Name, (string)p.Value))));
+                        list.Add(new XElement(tcm + "Item", new XAttribute("ID", item.Id), new XAttribute("Title", item.Title ?? ""), new XAttribute("Type", Type(item))));
+                    }
+                    return list;
+                }
+                string name = filter is ContainingBundlesFilterData ? "Bundles" : filter is VersionsFilterData ? "Versions" : "Activities";
+                var lists = name == "Bundles" ? _store.Bundles : name == "Versions" ? _store.Versions : _store.Activities;
+                var named = new XElement(tcm + ("List" + name), new XAttribute(XNamespace.Xmlns + "tcm", tcm), new XAttribute("ID", id));
+                List<JObject> entries;
+                if (lists.TryGetValue(id, out entries))
+                {
+                    foreach (var entry in entries)
+                    {
+                        named.Add(new XElement(tcm + "Item", entry.Properties().Select(p => new XAttribute(p.Name, (string)p.Value))));
                     }
                 }
+                return named;
             }
-            return list;
+        }
+
+        private static string Parent(IdentifiableObjectData item)
+        {
+            var local = item as RepositoryLocalObjectData;
+            return local == null ? "tcm:0" : local.LocationInfo == null || local.LocationInfo.OrganizationalItem == null ? null : local.LocationInfo.OrganizationalItem.IdRef;
+        }
+
+        private static int Type(IdentifiableObjectData item)
+        {
+            return (int)new TcmUri(item.Id).ItemType;
+        }
+
+        /// <summary>Stores the item (a new one or a changed one) and gives it back as stored.</summary>
+        public IdentifiableObjectData Save(IdentifiableObjectData data, ReadOptions readBackOptions)
+        {
+            var user = User;
+            lock (_store)
+            {
+                _store.Items[data.Id] = data;
+            }
+            return data;
         }
 
         public SchemaData GetVirtualFolderTypeSchema(string namespaceUri)

@@ -59,6 +59,10 @@ namespace Tridion.ContentManager.CoreService.Client
         public LinkToStructureGroupData RootStructureGroup { get; set; }
     }
 
+    public class FolderData : RepositoryLocalObjectData { }
+
+    public class CategoryData : RepositoryLocalObjectData { }
+
     public class BinaryContentData
     {
         public string Filename { get; set; }
@@ -179,6 +183,17 @@ namespace Tridion.ContentManager.CoreService.Client
         public LinkToPublicationData ForPublication { get; set; }
         public int? ResultLimit { get; set; }
     }
+
+    /// <summary>The items of an organizational item (of the publication, of "tcm:0": the items outside any), of these types (null: all).</summary>
+    public class OrganizationalItemItemsFilterData : SubjectRelatedListFilterData
+    {
+        public ItemType[] ItemTypes { get; set; }
+    }
+
+    public class VersionsFilterData : SubjectRelatedListFilterData { }
+
+    /// <summary>The activities of a process.</summary>
+    public class ActivitiesFilterData : SubjectRelatedListFilterData { }
 
     public class ContainingBundlesFilterData : SubjectRelatedListFilterData
     {

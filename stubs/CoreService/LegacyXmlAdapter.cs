@@ -2,7 +2,8 @@
 // (LegacyXmlAdapter, R5XmlConversionSettings, XmlSections; part of the Content Manager, a host program):
 // writes Core Service data objects, schemas, publishable items and exceptions as R5 (tcm: namespace) XML and
 // reads such XML back into a data object. Each public property of the data object becomes a tcm: element of
-// the Data section; links become xlink references.
+// the Data section (a list's values: elements named for one of the list, FileExtensions/FileExtension); links become
+// xlink references.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -77,7 +78,7 @@ namespace Tridion.ContentManager.CoreService.Legacy
             var element = Add(parent, name);
             if (value is IEnumerable)
             {
-                foreach (var item in (IEnumerable)value) AddValue(element, "Value", item);
+                foreach (var item in (IEnumerable)value) AddValue(element, name.EndsWith("s") ? name.Substring(0, name.Length - 1) : "Value", item);
                 return;
             }
             foreach (var property in value.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))

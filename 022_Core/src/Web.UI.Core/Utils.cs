@@ -30,13 +30,13 @@ namespace Tridion.Web.UI.Core
 		}
 
 		/// <summary>
-		/// Maps an application URL ("/...", "~/...") to its physical path.
+		/// Maps an application URL ("/...", "~/...", or relative to the application, as the configured directories are) to its physical path.
 		/// </summary>
 		public static string MapPath(string url)
 		{
 			if (HostingEnvironment.IsHosted)
 			{
-				return HostingEnvironment.MapPath(url);
+				return HostingEnvironment.MapPath(url.StartsWith("/") || url.StartsWith("~") ? url : "~/" + url);
 			}
 			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, url.TrimStart('~', '/').Replace('/', Path.DirectorySeparatorChar));
 		}

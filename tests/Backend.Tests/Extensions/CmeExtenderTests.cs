@@ -1,10 +1,14 @@
-// The CME data extender (001) as the Web UI configuration joins it: each call goes through the Pipeline in an ASP.NET
-// request of a signed-in CM user (ExtensionsHost.CmeModel), over the CM stand-in.
-using System;
+// The CME data extender (001) on the CME model operations that web/ serves (Models/CME/Services/CmeModelService.svc, the
+// model services' stand-in), through ASP.NET: DataExtenderBehavior runs the configured CMEExtender through the Pipeline
+// on each call, over the CM stand-in's data (web/App_Data/ContentManager.json).
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Backend.Tests.Web;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Tridion.Web.UI.Core.Extensibility;
 using Xunit;
 
 namespace Backend.Tests.Extensions
@@ -12,179 +16,155 @@ namespace Backend.Tests.Extensions
     [Collection("Extensions")]
     public class CmeExtenderTests
     {
-        private const string Tcm = "http://www.tridion.com/ContentManager/5.0";
-        private const string Ns = "xmlns:tcm=\"" + Tcm + "\" xmlns:xlink=\"http://www.w3.org/1999/xlink\"";
-        private static readonly XNamespace T = Tcm;
+        private const string Service = "/Models/CME/Services/CmeModelService.svc/";
+        private static readonly XNamespace T = "http://www.tridion.com/ContentManager/5.0";
         private static readonly XNamespace Xlink = "http://www.w3.org/1999/xlink";
 
-        private static string Param(string[] result, string name)
+        private static XElement Call(string operation, object parameters)
         {
-            return result.Skip(1).Where(p => p.StartsWith(name + "=")).Select(p => p.Substring(name.Length + 1)).Single();
+            var response = WebApp.Call(Service + operation, JsonConvert.SerializeObject(parameters));
+            Assert.True(response.Status == 200, response.Status + " " + response.Text);
+            return XElement.Parse(JToken.Parse(response.Text).Value<string>());
+        }
+
+        private static string[] Attributes(XElement list, string name)
+        {
+            return list.Elements().Select(i => (string)i.Attribute(name)).ToArray();
         }
 
         [Fact]
-        public void GetListOfPublicationHidesCategoriesAndAddsTheCategoriesAndKeywordsNode()
+        public void GetListOfAPublicationPutsItsCategoriesUnderTheCategoriesAndKeywordsNode()
         {
-            var result = ExtensionsHost.Model().GetList("tcm:0-1-1", new[] { "tcm:2", "tcm:512" },
-                "<tcm:ListItems " + Ns + " ID=\"tcm:0-1-1\" Managed=\"2562\"><tcm:Item ID=\"tcm:1-2-2\" Title=\"Building Blocks\" Type=\"2\"/><tcm:Item ID=\"tcm:1-20-512\" Title=\"Colours\" Type=\"512\"/></tcm:ListItems>");
-            var list = XElement.Parse(result[0]);
+            var list = Call("GetList", new { id = "tcm:0-1-1", filter = new { ItemTypes = new[] { "tcm:2", "tcm:512" } }, columns = 0 });
 
-            Assert.Equal("tcm:2", Param(result, "filter"));
-            Assert.Equal("2050", (string)list.Attribute("Managed"));
-            var items = list.Elements(T + "Item").ToList();
-            Assert.Equal(new[] { "tcm:1-2-2", "catman-tcm:0-1-1" }, items.Select(i => (string)i.Attribute("ID")));
-            Assert.Equal("Categories and Keywords", (string)items[1].Attribute("Title"));
-            Assert.Equal("512", (string)items[1].Attribute("Managed"));
+            Assert.Equal("2", (string)list.Attribute("Managed"));
+            Assert.Equal(new[] { "tcm:1-2-2", "catman-tcm:0-1-1" }, Attributes(list, "ID"));
+            Assert.Equal("Categories and Keywords", (string)list.Elements().Last().Attribute("Title"));
+            Assert.Equal("512", (string)list.Elements().Last().Attribute("Managed"));
+
+            var categories = Call("GetList", new { id = "catman-tcm:0-1-1", filter = (object)null, columns = 0 });
+            Assert.Equal("catman-tcm:0-1-1", (string)categories.Attribute("ID"));
+            Assert.Equal(new[] { "tcm:1-20-512" }, Attributes(categories, "ID"));
         }
 
         [Fact]
-        public void GetListOfTheCategoriesNodeListsThePublicationsCategories()
+        public void FindItemGoesThroughTheCategoriesNode()
         {
-            var result = ExtensionsHost.Model().GetList("catman-tcm:0-1-1", null,
-                "<tcm:ListItems " + Ns + " ID=\"tcm:0-1-1\" Managed=\"2562\"><tcm:Item ID=\"tcm:1-20-512\" Title=\"Colours\"/></tcm:ListItems>");
-            var list = XElement.Parse(result[0]);
-
-            Assert.Equal("tcm:0-1-1", Param(result, "id"));
-            Assert.Equal("tcm:512", Param(result, "filter"));
-            Assert.Equal("catman-tcm:0-1-1", (string)list.Attribute("ID"));
-            Assert.Equal("512", (string)list.Attribute("Managed"));
-            Assert.Equal("tcm:1-20-512", (string)list.Element(T + "Item").Attribute("ID"));
+            Assert.Equal(new[] { "catman-tcm:0-1-1", "tcm:1-20-512" }, Attributes(Call("FindItem", new { id = "tcm:1-20-512", fromId = "catman-tcm:0-1-1" }), "ID"));
+            Assert.Equal(new[] { "tcm:0-1-1", "catman-tcm:0-1-1", "tcm:1-20-512" }, Attributes(Call("FindItem", new { id = "tcm:1-20-512", fromId = "tcm:0-1-1" }), "ID"));
         }
 
         [Fact]
-        public void FindItemPutsTheCategoriesNodeBetweenPublicationAndCategory()
+        public void GetItemGivesAPublicationItsRootsAndACategoryTheCategoriesNodeAsParent()
         {
-            var result = ExtensionsHost.Model().FindItem("tcm:1-21-1024", "tcm:0-1-1", "<ListItems><Item ID=\"tcm:0-1-1\"/><Item ID=\"tcm:1-20-512\"/><Item ID=\"tcm:1-21-1024\"/></ListItems>");
-
-            Assert.Equal(new[] { "tcm:0-1-1", "catman-tcm:0-1-1", "tcm:1-20-512", "tcm:1-21-1024" }, XElement.Parse(result[0]).Elements("Item").Select(i => (string)i.Attribute("ID")));
-        }
-
-        [Fact]
-        public void FindItemFromTheCategoriesNodeSearchesThePublication()
-        {
-            var result = ExtensionsHost.Model().FindItem("tcm:1-20-512", "catman-tcm:0-1-1", "<ListItems><Item ID=\"tcm:0-1-1\"/><Item ID=\"tcm:1-20-512\"/></ListItems>");
-
-            Assert.Equal("tcm:0-1-1", Param(result, "fromId"));
-            Assert.Equal(new[] { "catman-tcm:0-1-1", "tcm:1-20-512" }, XElement.Parse(result[0]).Elements("Item").Select(i => (string)i.Attribute("ID")));
-        }
-
-        [Fact]
-        public void GetItemOfPublicationGivesItsRootsAndDropsTheCategoryManagedFlag()
-        {
-            var result = ExtensionsHost.Model().GetItem("tcm:0-1-1",
-                "<tcm:Publication " + Ns + " ID=\"tcm:0-1-1\"><tcm:Info><tcm:AllowedActions><tcm:Actions Managed=\"1536\" xlink:title=\"Site\"/></tcm:AllowedActions></tcm:Info><tcm:Data><tcm:Title>Site</tcm:Title></tcm:Data></tcm:Publication>");
-            var item = XElement.Parse(result[0]);
-
-            var actions = item.Element(T + "Info").Element(T + "AllowedActions").Element(T + "Actions");
-            Assert.Equal("1024", (string)actions.Attribute("Managed"));
-            Assert.Equal("Site", (string)actions.Attribute(Xlink + "title"));
-            var data = item.Element(T + "Data");
+            var data = Call("GetItem", new { id = "tcm:0-1-1", openMode = 0 }).Element(T + "Data");
             Assert.Equal("tcm:1-2-2", (string)data.Element(T + "RootFolder"));
             Assert.Equal("tcm:1-3-4", (string)data.Element(T + "RootStructureGroup"));
-            Assert.Equal("Site", (string)data.Element(T + "Title"));
-        }
 
-        [Fact]
-        public void GetItemOfCategoryGivesTheCategoriesNodeAsParent()
-        {
-            var result = ExtensionsHost.Model().GetItem("tcm:1-20-512",
-                "<tcm:Category " + Ns + " ID=\"tcm:1-20-512\"><tcm:Context><tcm:OrganizationalItem xlink:href=\"tcm:0-1-1\" xlink:title=\"Site\" xlink:type=\"simple\"/></tcm:Context></tcm:Category>");
-            var parent = XElement.Parse(result[0]).Element(T + "Context").Element(T + "OrganizationalItem");
-
+            var parent = Call("GetItem", new { id = "tcm:1-20-512", openMode = 0 }).Element(T + "Context").Element(T + "OrganizationalItem");
             Assert.Equal("catman-tcm:0-1-1", (string)parent.Attribute(Xlink + "href"));
             Assert.Equal("Categories and Keywords", (string)parent.Attribute(Xlink + "title"));
-            Assert.Equal("simple", (string)parent.Attribute(Xlink + "type"));
         }
 
-        [Fact]
-        public void MultimediaTypeListGivesEachTypeItsIcon()
+        private static string MultimediaType(string uploadedIcon)
         {
-            var result = ExtensionsHost.Model().GetList("tcm:0", new[] { "tcm:65544" }, "<tcm:ListItems " + Ns + "><tcm:Item ID=\"tcm:0-7-65544\" Title=\"PNG\" Icon=\"T65544\"/></tcm:ListItems>");
-
-            Assert.Equal("T65544M7", (string)XElement.Parse(result[0]).Element(T + "Item").Attribute("Icon"));
-        }
-
-        [Fact]
-        public void UserSettingsAreStoredAndReadWithRightsAndLocale()
-        {
-            var model = ExtensionsHost.Model();
-            model.SetAllowedActions("tcm:0-1-1", 128);
-            var before = XElement.Parse(model.GetUserSettings()[0]);
-            Assert.Equal("<Cme><SearchMaxResults /><ToolbarMode /></Cme>", before.Element("Cme").ToString(SaveOptions.DisableFormatting));
-
-            Assert.Equal("<Settings><Other /></Settings>", model.SaveUserSettings("<Settings><Cme><SearchMaxResults>50</SearchMaxResults></Cme><Other/></Settings>")[0]);
-
-            var after = XElement.Parse(model.GetUserSettings()[0]);
-            Assert.Equal("50", (string)after.Element("Cme").Element("SearchMaxResults"));
-            var runtime = after.Element("Runtime");
-            Assert.Equal("1", (string)runtime.Element("HasPublishRights"));
-            Assert.Null(runtime.Element("IsAdministrator"));
-            Assert.NotNull(runtime.Element("LocaleInfo").Element("shortDateFormat"));
-
-            model.SignIn("DOMAIN\\admin");
-            var admin = XElement.Parse(model.GetUserSettings()[0]);
-            Assert.Equal("1", (string)admin.Element("Runtime").Element("IsAdministrator"));
-            Assert.Equal("<Cme><SearchMaxResults /><ToolbarMode /></Cme>", admin.Element("Cme").ToString(SaveOptions.DisableFormatting));
-        }
-
-        private static string SaveMultimediaType(CmeModel model, int id, string uploaded)
-        {
-            string data = "<tcm:FileExtensions><tcm:FileExtension>x" + id + "</tcm:FileExtension></tcm:FileExtensions>";
-            string upload = "<tcm:UploadedIcons><Icon size=\"16\">" + uploaded + "</Icon></tcm:UploadedIcons>";
-            string xml = "<tcm:MultimediaType " + Ns + " ID=\"tcm:0-" + id + "-65544\"><tcm:Data>{0}</tcm:Data></tcm:MultimediaType>";
-            model.SaveItem("tcm:0-" + id + "-65544", string.Format(xml, upload + data), string.Format(xml, data));
-            return "Editors/CME/Themes/Default/Images/MMIcons/";
-        }
-
-        [Fact]
-        public void SavingAMultimediaTypeWritesItsIconSetFromTheUploadedIcon()
-        {
-            var model = ExtensionsHost.Model();
-            using (var icon = new Bitmap(16, 16))
-            using (var stream = new MemoryStream())
+            return JsonConvert.SerializeObject(new
             {
-                using (var g = Graphics.FromImage(icon)) g.Clear(Color.Red);
-                icon.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-                model.WriteFile("Uploads/red16.png", stream.ToArray());
-            }
-            string icons = SaveMultimediaType(model, 41, "red16.png");
+                id = "tcm:0-7-65544", doneEditing = true,
+                xml = "<tcm:MultimediaType xmlns:tcm=\"" + T + "\" ID=\"tcm:0-7-65544\"><tcm:Data><tcm:UploadedIcons><Icon size=\"16\">" + uploadedIcon + "</Icon></tcm:UploadedIcons>" +
+                      "<tcm:Title>PNG image</tcm:Title><tcm:MimeType>image/png</tcm:MimeType><tcm:FileExtensions><tcm:FileExtension>png</tcm:FileExtension></tcm:FileExtensions></tcm:Data></tcm:MultimediaType>"
+            });
+        }
 
-            foreach (int size in new[] { 16, 24, 32, 48 })
+        [Fact]
+        public void SavingAMultimediaTypeWritesItsIconSetsFromTheUploadedIcon()
+        {
+            string icons = WebApp.File("Editors/CME/Themes/Default/Images/MMIcons/");
+            foreach (string file in Directory.GetFiles(icons, "*.png")) File.Delete(file);
+            var response = WebApp.Call(Service + "SaveItem", MultimediaType("anonymous/sample.png"));
+            Assert.True(response.Status == 200, response.Text);
+
+            var saved = XElement.Parse(JToken.Parse(response.Text).Value<string>()).Element(T + "Data");
+            Assert.Null(saved.Element(T + "UploadedIcons"));
+            Assert.Equal("png", (string)saved.Element(T + "FileExtensions").Element(T + "FileExtension"));
+            using (var uploaded = new Bitmap(WebApp.File("Uploads/anonymous/sample.png")))
             {
-                foreach (string name in new[] { "mt.41", "mm.x41" })
+                foreach (int size in new[] { 16, 24, 32, 48 })
                 {
-                    using (var plain = new Bitmap(new MemoryStream(model.ReadFile(icons + name + "." + size + "x" + size + ".png"))))
-                    using (var gray = new Bitmap(new MemoryStream(model.ReadFile(icons + name + "." + size + "x" + size + ".gray.png"))))
-                    using (var checkedOut = new Bitmap(new MemoryStream(model.ReadFile(icons + name + ".checked-out." + size + "x" + size + ".png"))))
+                    foreach (string name in new[] { "mt.7", "mm.png" })
                     {
-                        Assert.Equal(size, plain.Width);
-                        Assert.Equal(Color.Red.ToArgb(), plain.GetPixel(size / 2, size / 2).ToArgb());
-                        var g = gray.GetPixel(size / 2, size / 2);
-                        Assert.True(g.R == g.G && g.G == g.B);
-                        Assert.NotEqual(plain.GetPixel(0, size - 1).ToArgb(), checkedOut.GetPixel(0, size - 1).ToArgb());
+                        using (var plain = new Bitmap(icons + name + "." + size + "x" + size + ".png"))
+                        using (var gray = new Bitmap(icons + name + "." + size + "x" + size + ".gray.png"))
+                        using (var checkedOut = new Bitmap(icons + name + ".checked-out." + size + "x" + size + ".png"))
+                        {
+                            Assert.Equal(size, plain.Width);
+                            Assert.Equal(uploaded.GetPixel(8, 8).ToArgb(), plain.GetPixel(size / 2, size / 2).ToArgb());
+                            var g = gray.GetPixel(size / 2, size / 2);
+                            Assert.True(g.R == g.G && g.G == g.B);
+                            Assert.NotEqual(plain.GetPixel(0, size - 1).ToArgb(), checkedOut.GetPixel(0, size - 1).ToArgb());
+                        }
                     }
                 }
             }
         }
 
         [Fact]
-        public void AnUnreadableUploadedIconReportsItsCause()
+        public void AnExtendersErrorIsTheAnswerAndTheBackEndGoesOnServing()
         {
-            var model = ExtensionsHost.Model();
-            model.WriteFile("Uploads/broken.png", new byte[] { 1, 2, 3 });
-            var e = Assert.ThrowsAny<Exception>(() => SaveMultimediaType(model, 42, "broken.png"));
+            var response = WebApp.Call(Service + "SaveItem", MultimediaType("anonymous/missing.png"));
 
-            Assert.StartsWith("Unable to create the icons of the Multimedia Type.", e.Message);
-            Assert.NotNull(e.InnerException);
+            Assert.Equal(500, response.Status);
+            Assert.Contains("Unable to create the icons of the Multimedia Type.", response.Text);
+            Assert.Equal("tcm:0-7-65544", (string)Call("GetItem", new { id = "tcm:0-7-65544", openMode = 0 }).Attribute("ID"));
+        }
+
+        [Fact]
+        public void UserSettingsCarryThePreferencesAndRightsAndAreStored()
+        {
+            Assert.Equal("<Cme><SearchMaxResults /><ToolbarMode /></Cme>", Call("GetUserSettings", new { }).Element("Cme").ToString(SaveOptions.DisableFormatting));
+
+            var saved = Call("SaveUserSettings", new { xml = "<Settings><Cme><SearchMaxResults>50</SearchMaxResults></Cme><Other/></Settings>" });
+            Assert.Equal("50", (string)saved.Element("Cme").Element("SearchMaxResults"));
+
+            var settings = Call("GetUserSettings", new { });
+            Assert.Equal("50", (string)settings.Element("Cme").Element("SearchMaxResults"));
+            Assert.NotNull(settings.Element("Other"));
+            var runtime = settings.Element("Runtime");
+            Assert.Equal("1", (string)runtime.Element("HasPublishRights"));
+            Assert.Null(runtime.Element("IsAdministrator"));
+            Assert.NotNull(runtime.Element("LocaleInfo").Element("shortDateFormat"));
+        }
+
+        [Fact]
+        public void GetVersionListMarksTheCurrentVersion()
+        {
+            var versions = Call("GetVersionList", new { id = "tcm:1-10", filter = (object)null, columns = 0 });
+
+            Assert.Equal(new[] { "Logo, 1.0", "Logo, 2.0" }, Attributes(versions, "AltTitle"));
+            Assert.Equal(new[] { null, "true" }, Attributes(versions, "isCurrent"));
+        }
+
+        [Fact]
+        public void GetListActivitiesGivesEachActivityItsItemsIconAndATitleWithItsDefinition()
+        {
+            var activities = Call("GetListActivities", new { processId = "tcm:1-60-131076", filter = (object)null, columns = 0 });
+
+            // the first activity holds no item type: it takes the next one's
+            Assert.Equal(new[] { "T16", "T16" }, Attributes(activities, "TCMItemIcon"));
+            Assert.Equal(new[] { "Create [Upload the logo]", "Review [Approve the logo]" }, Attributes(activities, "AltTitle"));
+        }
+
+        // Runs inside the web application: the configured data extenders of two pipelines.
+        public static string Pipelines()
+        {
+            var first = new Pipeline().Extensions;
+            return string.Join(",", first.Select(e => e.GetType().Name)) + "," + (first[0] == new Pipeline().Extensions[0]);
         }
 
         [Fact]
         public void DataExtendersAreBuiltOnceWhileTheConfigurationIsUnchanged()
         {
-            var extenders = ExtensionsHost.Model().Pipelines();
-
-            Assert.Equal("CMEExtender,EchoExtender", extenders[2]);
-            Assert.Equal(extenders[0], extenders[1]);
+            Assert.Equal("CMEExtender,True", WebApp.Invoke(typeof(CmeExtenderTests), "Pipelines"));
         }
     }
 }

@@ -26,8 +26,7 @@ namespace Backend.Tests.Extensions
 
         private static XElement Post(string operation, string json)
         {
-            string token = WebApp.Send("POST", Service + operation, json).Header("Set-Cookie").Split(';')[0].Split('=')[1];
-            var response = WebApp.Send("POST", Service + operation, json, "Content-Type: application/json", "Cookie: X-Tridion-Token=" + token, "X-Tridion-Token: " + token);
+            var response = WebApp.Call(Service + operation, json);
             Assert.True(response.Status == 200, response.Status + " " + response.Text);
             return XElement.Parse(JToken.Parse(response.Text).Value<string>());
         }

@@ -49,6 +49,19 @@ namespace Backend.Tests.Web
         }
 
         [Fact]
+        public void AServedScriptLeavesThePageBundleAsItWas()
+        {
+            // on a fresh back end: a core script served first, then the editor page's bundle, which carries editor scripts only
+            string bundle = WebApp.WithChangedCopy(dir => { }, client =>
+            {
+                client.GetAsync("/Core/Scripts/Core.js").Result.EnsureSuccessStatusCode();
+                return client.GetStringAsync("/Editors/Sample/Views/Default.aspx?mode=js").Result;
+            });
+            Assert.Contains("$config.CurrentView", bundle);
+            Assert.DoesNotContain("var $commands", bundle);
+        }
+
+        [Fact]
         public void ListXmlGetsTheExtensionColumnsOfItsView()
         {
             var plain = WebApp.Get("/Editors/Sample/Lists/Items.xml").Text;

@@ -98,6 +98,13 @@ namespace Backend.Tests.Web
             }
         }
 
+        /// <summary>POSTs JSON to an operation of a service of web/ as the Web UI's client does: with the anti-CSRF token (cookie and header) that a first call hands out.</summary>
+        public static WebResponseData Call(string operationPath, string json)
+        {
+            string token = Send("POST", operationPath, json).Header("Set-Cookie").Split(';')[0].Split('=')[1];
+            return Send("POST", operationPath, json, "Content-Type: application/json", "Cookie: X-Tridion-Token=" + token, "X-Tridion-Token: " + token);
+        }
+
         public static WebResponseData Send(string verb, string pathAndQuery, string body, params string[] headers)
         {
             var list = headers.Select(h => new KeyValuePair<string, string>(h.Substring(0, h.IndexOf(':')).Trim(), h.Substring(h.IndexOf(':') + 1).Trim())).ToList();

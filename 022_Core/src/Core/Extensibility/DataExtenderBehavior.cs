@@ -115,6 +115,19 @@ namespace Tridion.Web.UI.Core.Extensibility
 
             public object Invoke(object instance, object[] inputs, out object[] outputs)
             {
+                try
+                {
+                    return InvokeThroughPipeline(instance, inputs, out outputs);
+                }
+                catch (Exception e) when (!(e is TargetInvocationException))
+                {
+                    // a data extender's error, as the operation's own errors come from the inner invoker (Mono's dispatcher answers only these)
+                    throw new TargetInvocationException(e);
+                }
+            }
+
+            private object InvokeThroughPipeline(object instance, object[] inputs, out object[] outputs)
+            {
                 Pipeline pipeline = new Pipeline();
                 PipelineContext context = new PipelineContext();
                 context.Parameters["command"] = _command;

@@ -26,7 +26,7 @@ namespace Tridion.Web.UI.Core.Http
         public void ProcessRequest(HttpContext context)
         {
             string path = Utils.MapPath(context.Request.Path);
-            string cachedResourceName = "file::" + path;
+            string cachedResourceName = "file-js::" + path;
 
             ICachedResource file = CachedResourcesManager.GetResource(cachedResourceName, delegate
             {
