@@ -227,8 +227,11 @@ namespace Tridion.ContentManager.CoreService.Client
             lock (_store)
             {
                 if (!_store.Items.TryGetValue(id, out item)) throw new FaultException("Item " + id + " does not exist.");
+                // a copy with the user's allowed actions in the item's publication and, as Managed, the types of the items it holds
+                var copy = (IdentifiableObjectData)JObject.FromObject(item).ToObject(item.GetType());
+                copy.AllowedActions = new AllowedActionsData { Allow = Allowed(user, item is PublicationData ? id : new TcmUri(PublicationOf(id), ItemType.Publication, 0).ToString()), Managed = Managed(_store.Items.Values.Where(i => Parent(i) == id)) };
+                return copy;
             }
-            return item;
         }
 
         public IdentifiableObjectData[] GetSystemWideList(SystemWideListFilterData filter)
@@ -250,11 +253,16 @@ namespace Tridion.ContentManager.CoreService.Client
                     {
                         Id = p.Id,
                         Title = p.Title,
-                        AllowedActions = new AllowedActionsData { Allow = user.Privileges == 1 ? -1 : user.PublicationActions != null && user.PublicationActions.ContainsKey(p.Id) ? user.PublicationActions[p.Id] : 0 }
+                        AllowedActions = new AllowedActionsData { Allow = Allowed(user, p.Id) }
                     }).ToArray();
                 }
                 return new IdentifiableObjectData[0];
             }
+        }
+
+        private static int Allowed(ContentManagerUser user, string publicationId)
+        {
+            return user.Privileges == 1 ? -1 : user.PublicationActions != null && user.PublicationActions.ContainsKey(publicationId) ? user.PublicationActions[publicationId] : 0;
         }
 
         private static int PublicationOf(string id, bool isPublication = false)
@@ -274,7 +282,7 @@ namespace Tridion.ContentManager.CoreService.Client
                 {
                     // an item's organizational item holds it; an item that none holds (publication, multimedia type) is under "tcm:0"
                     var children = _store.Items.Values.Where(i => Parent(i) == id).ToList();
-                    var list = new XElement(tcm + "ListItems", new XAttribute(XNamespace.Xmlns + "tcm", tcm), new XAttribute("ID", id), new XAttribute("Managed", children.Aggregate(0, (managed, i) => managed | Type(i))));
+                    var list = new XElement(tcm + "ListItems", new XAttribute(XNamespace.Xmlns + "tcm", tcm), new XAttribute("ID", id), new XAttribute("Managed", Managed(children)));
                     foreach (var item in children.Where(i => items.ItemTypes == null || items.ItemTypes.Contains((ItemType)Type(i))))
                     {
                         list.Add(new XElement(tcm + "Item", new XAttribute("ID", item.Id), new XAttribute("Title", item.Title ?? ""), new XAttribute("Type", Type(item))));
@@ -307,12 +315,24 @@ namespace Tridion.ContentManager.CoreService.Client
             return (int)new TcmUri(item.Id).ItemType;
         }
 
-        /// <summary>Stores the item (a new one or a changed one) and gives it back as stored.</summary>
+        private static int Managed(IEnumerable<IdentifiableObjectData> children)
+        {
+            return children.Aggregate(0, (managed, i) => managed | Type(i));
+        }
+
+        /// <summary>Stores the item (a new one, whose ID has item ID 0, or a changed one) and gives it back as stored.</summary>
         public IdentifiableObjectData Save(IdentifiableObjectData data, ReadOptions readBackOptions)
         {
             var user = User;
             lock (_store)
             {
+                var uri = new TcmUri(data.Id);
+                if (uri.ItemId == 0)
+                {
+                    // the next free item ID of its type in its publication
+                    int last = _store.Items.Keys.Select(k => new TcmUri(k)).Where(k => k.PublicationId == uri.PublicationId && k.ItemType == uri.ItemType).Select(k => k.ItemId).DefaultIfEmpty(0).Max();
+                    data.Id = new TcmUri(last + 1, uri.ItemType, uri.PublicationId).ToString();
+                }
                 _store.Items[data.Id] = data;
             }
             return data;

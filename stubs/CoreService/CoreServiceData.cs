@@ -12,6 +12,7 @@ namespace Tridion.ContentManager.CoreService.Client
     {
         public int Allow { get; set; }
         public int Deny { get; set; }
+        public int Managed { get; set; }
     }
 
     public class IdentifiableObjectData

@@ -1,7 +1,7 @@
 // Stand-in for the Core Service's R5 legacy XML adapter, Tridion.ContentManager.CoreService.Legacy
 // (LegacyXmlAdapter, R5XmlConversionSettings, XmlSections; part of the Content Manager, a host program):
 // writes Core Service data objects, schemas, publishable items and exceptions as R5 (tcm: namespace) XML and
-// reads such XML back into a data object. Each public property of the data object becomes a tcm: element of
+// reads such XML back into a data object (an item's permissions: Info/AllowedActions/Actions). Each public property of the data object becomes a tcm: element of
 // the Data section (a list's values: elements named for one of the list, FileExtensions/FileExtension); links become
 // xlink references.
 using System;
@@ -108,9 +108,10 @@ namespace Tridion.ContentManager.CoreService.Legacy
                     AddValue(data, property.Name, property.GetValue(objectData, null));
                 }
             }
+            XmlElement info = null;
             if ((settings.XmlSections & XmlSections.Info) != 0)
             {
-                var info = Add(root, "Info");
+                info = Add(root, "Info");
                 if (local != null) AddValue(info, "VersionInfo", local.VersionInfo);
                 if (settings.DetailedPublishInfo != null)
                 {
@@ -127,9 +128,10 @@ namespace Tridion.ContentManager.CoreService.Legacy
             }
             if ((settings.XmlSections & XmlSections.Permissions) != 0 && objectData.AllowedActions != null)
             {
-                var actions = Add(root, "AllowedActions");
+                var actions = Add(Add(info ?? Add(root, "Info"), "AllowedActions"), "Actions");
                 actions.SetAttribute("Allow", Text(objectData.AllowedActions.Allow));
                 actions.SetAttribute("Deny", Text(objectData.AllowedActions.Deny));
+                actions.SetAttribute("Managed", Text(objectData.AllowedActions.Managed));
             }
             return root;
         }

@@ -1,6 +1,6 @@
 // Stands in for the Content Manager Explorer's model services (part of the CME, a host program), which implement 023's
 // contracts: only the operations that the CME data extender (001) extends, named, shaped and attributed as IWSLists
-// (GetList, FindItem, GetVersionList), IWSWorkflow (GetListActivities) and IWSGeneral (GetItem, SaveItem,
+// (GetList, FindItem, GetVersionList), IWSWorkflow (GetListActivities) and IWSGeneral (GetItem, SaveItem, SaveNewItem,
 // GetUserSettings, SaveUserSettings) declare them, so that DataExtenderBehavior runs the configured data extenders
 // through the Pipeline on each call. Served by web/ (Models/CME/Services/CmeModelService.svc). Each answers from the CM
 // stand-in through the request's CMSession: lists as the Core Service's list XML, items as R5 XML through 024's
@@ -94,6 +94,20 @@ namespace Servers
         {
             XMLConverter converter = Converter;
             var item = (IdentifiableObjectData)converter.GetObjectFromR5XML(xml);
+            return converter.ConvertR5ItemXMLString(Session.CoreServiceClient.Save(item, new ReadOptions()), XMLSections.All);
+        }
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [DataExtenderBehavior(XmlReaderRequestParameter = "xml")]
+        public string SaveNewItem(string itemType, string orgItemId, string pubId, string xml, bool doneEditing)
+        {
+            XMLConverter converter = Converter;
+            var item = (IdentifiableObjectData)converter.GetObjectFromR5XML(xml);
+            var local = item as RepositoryLocalObjectData;
+            if (local != null) local.LocationInfo = new LocationInfo { ContextRepository = new LinkToPublicationData { IdRef = pubId }, OrganizationalItem = new LinkToOrganizationalItemData { IdRef = orgItemId } };
+            // a new item of its type in pubId's publication (an item outside publications, such as a multimedia type, in tcm:0)
+            item.Id = new TcmUri(0, (ItemType)int.Parse(itemType.Replace("tcm:", "")), local == null ? 0 : new TcmUri(pubId).ItemId).ToString();
             return converter.ConvertR5ItemXMLString(Session.CoreServiceClient.Save(item, new ReadOptions()), XMLSections.All);
         }
 

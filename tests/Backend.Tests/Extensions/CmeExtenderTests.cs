@@ -8,6 +8,8 @@ using System.Xml.Linq;
 using Backend.Tests.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Tridion.ContentManager;
+using Tridion.ContentManager.CoreService.Client;
 using Tridion.Web.UI.Core.Extensibility;
 using Xunit;
 
@@ -57,9 +59,13 @@ namespace Backend.Tests.Extensions
         [Fact]
         public void GetItemGivesAPublicationItsRootsAndACategoryTheCategoriesNodeAsParent()
         {
-            var data = Call("GetItem", new { id = "tcm:0-1-1", openMode = 0 }).Element(T + "Data");
+            var publication = Call("GetItem", new { id = "tcm:0-1-1", openMode = 0 });
+            var data = publication.Element(T + "Data");
             Assert.Equal("tcm:1-2-2", (string)data.Element(T + "RootFolder"));
             Assert.Equal("tcm:1-3-4", (string)data.Element(T + "RootStructureGroup"));
+            // categories are made under the categories node: the publication's Managed flag loses the Category bit
+            Assert.Equal("514", WebApp.Invoke(typeof(CmeExtenderTests), "PublicationListManaged"));
+            Assert.Equal("2", (string)publication.Element(T + "Info").Element(T + "AllowedActions").Element(T + "Actions").Attribute("Managed"));
 
             var parent = Call("GetItem", new { id = "tcm:1-20-512", openMode = 0 }).Element(T + "Context").Element(T + "OrganizationalItem");
             Assert.Equal("catman-tcm:0-1-1", (string)parent.Attribute(Xlink + "href"));
@@ -109,6 +115,24 @@ namespace Backend.Tests.Extensions
         }
 
         [Fact]
+        public void SavingANewMultimediaTypeWithoutIconsCopiesTheThemesDefaultIcons()
+        {
+            string xml = "<tcm:MultimediaType xmlns:tcm=\"" + T + "\" ID=\"tcm:0-0-0\"><tcm:Data><tcm:Title>WebP image</tcm:Title><tcm:MimeType>image/webp</tcm:MimeType>" +
+                         "<tcm:FileExtensions><tcm:FileExtension>webp</tcm:FileExtension></tcm:FileExtensions></tcm:Data></tcm:MultimediaType>";
+            var id = new TcmUri((string)Call("SaveNewItem", new { itemType = "tcm:65544", orgItemId = "tcm:0", pubId = "tcm:0", xml, doneEditing = true }).Attribute("ID"));
+
+            Assert.Equal(ItemType.MultimediaType, id.ItemType);
+            Assert.True(id.ItemId > 7, id.ToString());
+            string icons = WebApp.File("Editors/CME/Themes/Default/Images/MMIcons/");
+            foreach (string icon in Directory.GetFiles(WebApp.File("Editors/CME/Themes/Default/Images/Icons/"), "multimedia-type.*"))
+            {
+                string variant = Path.GetFileName(icon).Substring("multimedia-type".Length);
+                Assert.Equal(File.ReadAllBytes(icon), File.ReadAllBytes(icons + "mt." + id.ItemId + variant));
+                Assert.Equal(File.ReadAllBytes(icon), File.ReadAllBytes(icons + "mm.webp" + variant));
+            }
+        }
+
+        [Fact]
         public void AnExtendersErrorIsTheAnswerAndTheBackEndGoesOnServing()
         {
             var response = WebApp.Call(Service + "SaveItem", MultimediaType("anonymous/missing.png"));
@@ -152,6 +176,14 @@ namespace Backend.Tests.Extensions
             // the first activity holds no item type: it takes the next one's
             Assert.Equal(new[] { "T16", "T16" }, Attributes(activities, "TCMItemIcon"));
             Assert.Equal(new[] { "Create [Upload the logo]", "Review [Approve the logo]" }, Attributes(activities, "AltTitle"));
+        }
+
+        // Runs inside the web application: the Managed flag of the CM stand-in's list XML of the publication.
+        public static string PublicationListManaged()
+        {
+            var client = new SessionAwareCoreServiceClient();
+            client.Impersonate("");
+            return (string)client.GetListXml("tcm:0-1-1", new OrganizationalItemItemsFilterData()).Attribute("Managed");
         }
 
         // Runs inside the web application: the configured data extenders of two pipelines.
