@@ -1,9 +1,9 @@
 // Stand-in for the Core Service's R5 legacy XML adapter, Tridion.ContentManager.CoreService.Legacy
 // (LegacyXmlAdapter, R5XmlConversionSettings, XmlSections; part of the Content Manager, a host program):
 // writes Core Service data objects, schemas, publishable items and exceptions as R5 (tcm: namespace) XML and
-// reads such XML back into a data object (an item's permissions: Info/AllowedActions/Actions). Each public property of the data object becomes a tcm: element of
+// reads such XML back into a data object. Each public property of the data object becomes a tcm: element of
 // the Data section (a list's values: elements named for one of the list, FileExtensions/FileExtension); links become
-// xlink references.
+// xlink references; an item's permissions are Info/AllowedActions/Actions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
