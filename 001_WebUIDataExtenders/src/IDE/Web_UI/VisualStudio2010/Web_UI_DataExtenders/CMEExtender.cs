@@ -791,8 +791,10 @@ namespace Tridion.Web.UI.DataExtenders
         private static void MultiplyUploadedIcon(string uploadIconPath, string destDir, string prefix, string iconType, int size)
         {
             string[] destFileNames = GetFileNames(prefix, iconType, size);
+            Drawing.Image original = null;
             try
             {
+                original = Drawing.Image.FromFile(uploadIconPath);
                 for (int i = 0; i < destFileNames.Length; i++)
                 {
                     string fileName = destFileNames[i];
@@ -803,7 +805,7 @@ namespace Tridion.Web.UI.DataExtenders
                         File.Delete(destinationFile);
                     }
 
-                    Drawing.Image uploaded = Drawing.Image.FromFile(uploadIconPath);
+                    Drawing.Image uploaded = original;
 
                     int width = uploaded.Width;
                     int height = uploaded.Height;
@@ -826,6 +828,7 @@ namespace Tridion.Web.UI.DataExtenders
                             g.InterpolationMode = Drawing2D.InterpolationMode.HighQualityBicubic;
                             g.FillRectangle(Drawing.Brushes.Transparent, 0, 0, size, size);
                             g.DrawImage(uploaded, (size - width) / 2, (size - height) / 2, width, height);
+                            g.Dispose();
                         }
                         else
                         {
@@ -844,12 +847,23 @@ namespace Tridion.Web.UI.DataExtenders
                         {
                             tmp.Dispose();
                         }
+                        if (uploaded != original)
+                        {
+                            uploaded.Dispose();
+                        }
                     }
                 }
             }
             catch (Exception e)
             {
                 throw new Exception(Tridion_Web_UI_DataExtenders_Strings.UnableToCreateMMTypeIcon + Environment.NewLine + e.Message, e);
+            }
+            finally
+            {
+                if (original != null)
+                {
+                    original.Dispose();
+                }
             }
         }
 
