@@ -49,7 +49,7 @@ namespace Garletor.Web.Experience.Client.Proxies
                 PromotionID = GetTokenValue(item, "PromotionID"),
             };
             JToken jAttributes = item["Attributes".ToCamelCase()];
-            foreach (JToken jAttr in jAttributes.Children())
+            foreach (JToken jAttr in jAttributes?.Children() ?? JEnumerable<JToken>.Empty)
             {
                 Attribute attribute = Attribute.Deserialize(jAttr.First);
                 result.Attributes.Add(attribute.Name, attribute);
