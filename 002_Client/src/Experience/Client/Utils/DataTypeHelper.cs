@@ -6,9 +6,9 @@ namespace Garletor.Web.Experience.Client.Utils
 {
     public class DataTypeHelper
     {
-        const string IntegerPattern        = @"[\d] + ";
-        const string FloatingPointPattern  = @"[-+]?[0-9]*\.?[0-9]+([eE][-+]?[0-9]+)?";
-        const string DatePattern           = @"yyyy-MM-dd'T'HH:mm:ss.SSSZZ";
+        const string IntegerPattern        = @"^[\d]+$";
+        const string FloatingPointPattern  = @"^[-+]?[0-9]*\.?[0-9]+([eE][-+]?[0-9]+)?$";
+        const string DatePattern           = @"yyyy-MM-dd'T'HH:mm:ss.fffK";
 
         private DataTypeHelper()
         {
@@ -19,7 +19,7 @@ namespace Garletor.Web.Experience.Client.Utils
             if (Regex.IsMatch(value, IntegerPattern) || Regex.IsMatch(value, FloatingPointPattern))
             {
                 double result;
-                if (double.TryParse(value, out result))
+                if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
                 {
                     return result;
                 }
