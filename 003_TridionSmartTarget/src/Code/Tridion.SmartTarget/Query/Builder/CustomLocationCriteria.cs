@@ -117,7 +117,7 @@ namespace Tridion.SmartTarget.Query.Builder
             unchecked
             {
                 int hashCode = _location != null ? _location.GetHashCode() : 0;
-                hashCode = (hashCode * 397) ^ ((Values != null) ? Values.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ ((Values != null) ? Values.Aggregate(0, (h, v) => h + (v != null ? v.GetHashCode() : 0)) : 0);
                 hashCode = (hashCode * 397) ^ (int) _operator;
                 hashCode = (hashCode * 397) ^ _isMultiValue.GetHashCode();
                 hashCode = (hashCode * 397) ^ _negate.GetHashCode();
