@@ -96,7 +96,7 @@ namespace Tridion.SmartTarget.Query.Builder
 
         public override int GetHashCode()
         {
-            return (_keywords != null ? _keywords.GetHashCode() : 0);
+            return (_keywords != null ? _keywords.Distinct().Aggregate(0, (h, k) => unchecked(h + (k != null ? k.GetHashCode() : 0))) : 0);
         }
     }
 }
