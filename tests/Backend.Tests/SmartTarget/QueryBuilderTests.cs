@@ -47,6 +47,7 @@ namespace Backend.Tests.SmartTarget
                 new AttributeCriteria("color", new object[] { "red", "blue" }, MultiValueOperator.AllExclusive, false),
                 new AttributeCriteria("color", new object[] { "red", "blue" }, MultiValueOperator.Any, false),
                 new AttributeCriteria("size", "10", SingleValueOperator.GreaterThanOrEquals, true),
+                new CustomLocationCriteria("winter", LocationOperator.Contains, true),
                 new PageviewCriteria(PageViewOperator.Detail),
                 new CustomParameterCriteria("campaign", "a=b")
             };

@@ -412,7 +412,7 @@ namespace Tridion.SmartTarget.Query.Builder
                 {
                     AddCriteria(new SearchTermCriteria(locationFragment.Substring(3)));
                 }
-                else if (locationFragment.StartsWith(HIERARCHICAL_ATTRIBUTE))
+                else if (locationFragment.StartsWith(HIERARCHICAL_ATTRIBUTE) || locationFragment.StartsWith("!" + HIERARCHICAL_ATTRIBUTE))
                 {
                     HandleCategoryLocationFragment(locationFragment);
                 }
