@@ -76,7 +76,7 @@ namespace Tridion.SmartTarget.Web.UI
 
             foreach (string key in Page.Request.QueryString.Keys)
             {
-                if (key.StartsWith(QueryStringPrefix) || key.StartsWith(QueryStringMultiPrefix))
+                if (key != null && (key.StartsWith(QueryStringPrefix) || key.StartsWith(QueryStringMultiPrefix)))
                 {
                     var values = Page.Request.QueryString.GetValues(key);
                     if (values == null || values.Length == 0)
