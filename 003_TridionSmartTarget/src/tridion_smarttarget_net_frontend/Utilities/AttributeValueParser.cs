@@ -45,7 +45,7 @@ namespace Tridion.SmartTarget.Utils
 
 				if (IsNumeric(stringValue))
 				{
-					return GetDoubleFromNumericType(stringValue);
+					return double.Parse(stringValue, NumberStyles.Any, CultureInfo.InvariantCulture);
 				}
 
 				var dateTime = IsDateTime(stringValue);
