@@ -50,7 +50,16 @@ namespace Garletor.Connectors.Common.Extension.Identity
 
             var schema = schemaGeneration.Generate(typeof(ConnectedSystemIdentity));
 
-            var jsonObject = JObject.Parse(connectedIdentityJsonValue);
+            JObject jsonObject;
+            try
+            {
+                jsonObject = JObject.Parse(connectedIdentityJsonValue);
+            }
+            catch (Exception)
+            {
+                identity = null;
+                return false;
+            }
 
             var schemaValidation = jsonObject.IsValid(schema);
 
