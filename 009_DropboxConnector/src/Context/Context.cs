@@ -474,6 +474,10 @@ namespace Garletor.Connectors.DropboxContentService.Context
 				sb.Append(oldNameFile[0]).Append("_").Append(languageCode).Append(".").Append(oldNameFile[1]);
 				return sb.ToString();
 			}
+			if (oldNameFile.Length == 1)
+			{
+				return sb.Append(oldPath).Append("_").Append(languageCode).ToString();
+			}
 			for (int i = 0; i < oldNameFile.Length - 1; i++)
 			{
 				if (i == oldNameFile.Length - 2)

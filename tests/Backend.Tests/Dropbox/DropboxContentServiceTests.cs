@@ -70,6 +70,12 @@ namespace Backend.Tests.Dropbox
 
             Assert.Equal("readme_fr.txt", uploaded.FullName);
             Assert.Equal("Lisez-moi", File.ReadAllText(Path.Combine(dropbox.Folder, "readme_fr.txt")));
+
+            File.WriteAllText(Path.Combine(dropbox.Folder, "LICENSE"), "Licence");
+            var licence = await Listed(context, null, "LICENSE");
+            uploaded = await context.UpdateContent(new ContentIdentity { Id = licence.Id }, "fr", new MemoryStream(Encoding.UTF8.GetBytes("Licence fr")));
+            Assert.Equal("LICENSE_fr", uploaded.FullName);
+            Assert.Equal("Licence", File.ReadAllText(Path.Combine(dropbox.Folder, "LICENSE")));
         }
 
         [Fact]
