@@ -49,7 +49,7 @@ namespace Garletor.Connectors.DropboxContentService.Content
 			}
 			catch (Exception ex)
 			{
-				throw new ConnectorAuthenticationException($"RefreshToken failed. refreshToken={refreshToken} {configurationItem.Info()}", ex);
+				throw new ConnectorAuthenticationException($"RefreshToken failed. {configurationItem.Info()}", ex);
 			}
 		}
 
@@ -63,7 +63,7 @@ namespace Garletor.Connectors.DropboxContentService.Content
 			}
 			catch (Exception ex)
 			{
-				throw new ConnectorAuthenticationException($"RefreshToken failed. refreshToken={refreshToken} returnUri={returnUri} {configurationItem.Info()}", ex);
+				throw new ConnectorAuthenticationException($"RefreshToken failed. returnUri={returnUri} {configurationItem.Info()}", ex);
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace Garletor.Connectors.DropboxContentService.Content
 			}
 			catch (Exception ex)
 			{
-				throw new ConnectorException($"IsAuthenticated {token}", ex);
+				throw new ConnectorException("IsAuthenticated failed", ex);
 			}
 		}
 
