@@ -43,7 +43,7 @@ namespace Garletor.Connectors.DropboxContentService.Content
 			}
 			catch (Exception ex)
 			{
-				throw new ConnectorAuthenticationException($"Authenticate failed. accessToken={accessToken}", ex);
+				throw new ConnectorAuthenticationException("Authenticate failed.", ex);
 			}
 		}
 
