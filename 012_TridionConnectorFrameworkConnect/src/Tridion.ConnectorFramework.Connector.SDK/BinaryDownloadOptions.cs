@@ -30,6 +30,6 @@ namespace Tridion.ConnectorFramework.Connector.SDK
         /// Gets the custom set of key/value pairs that can be used by a connector to implement custom download behavior. This contains connector configured attributes so modules can access, for example, position in file, for
         /// connectors that return file streams.
         /// </summary>
-        public IDictionary<string, string> CustomAttributes { get; set; }
+        public IDictionary<string, string> CustomAttributes { get; set; } = new Dictionary<string, string>();
     }
 }
