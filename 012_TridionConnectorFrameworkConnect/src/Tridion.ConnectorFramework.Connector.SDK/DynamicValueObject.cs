@@ -158,7 +158,7 @@ namespace Tridion.ConnectorFramework.Connector.SDK
                     valueArray.SetValue(ConvertValue(obj, elementType), index++);
                 }
 
-                return valueArray;
+                return expectedType.IsAssignableFrom(valueArray.GetType()) ? valueArray : Activator.CreateInstance(expectedType, new object[] { valueArray });
             }
 
             if(IsUserDefinedClass(expectedType))
@@ -211,7 +211,7 @@ namespace Tridion.ConnectorFramework.Connector.SDK
 
         internal static bool IsEnumerableType(Type type)
         {
-            return type.IsArray || typeof(IEnumerable<>).IsAssignableFrom(type) ||
+            return type.IsArray || type.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>)) ||
             (type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(IList<>) || type.GetGenericTypeDefinition() == typeof(IEnumerable<>)));
         }
 
