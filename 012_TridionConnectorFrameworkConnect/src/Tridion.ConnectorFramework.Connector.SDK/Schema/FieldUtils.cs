@@ -30,7 +30,7 @@ namespace Tridion.ConnectorFramework.Connector.SDK.Schema
 			{
 				return FieldType.Number;
 			}
-			else if (type == typeof(bool))
+			else if (type == typeof(bool) || type == typeof(bool?))
 			{
 				return FieldType.Boolean;
 			}
