@@ -94,7 +94,8 @@ namespace Tridion.ConnectorFramework.Connector.SDK.Utils
 				{
 					Type nestedValueObjectClass = concreteValueObjectClass.GetProperties().FirstOrDefault(p => p.Name.Equals(fieldName, StringComparison.OrdinalIgnoreCase))?.PropertyType;
 
-					if (nestedValueObjectClass != null)
+					if (nestedValueObjectClass != null && !nestedValueObjectClass.IsAbstract
+						&& (nestedValueObjectClass.IsValueType || nestedValueObjectClass.GetConstructor(Type.EmptyTypes) != null))
 					{
 						fieldValue = ValueObjectUtils.Copy((IValueObject)fieldValue, nestedValueObjectClass);
 					}
