@@ -94,9 +94,7 @@ namespace Backend.Tests.YouTube
             var error = Assert.Throws<AggregateException>(() => Capability<IGetEntityCapability>().GetEntity(Video("nosuchvideo")).Wait());
             Assert.IsType<EntityNotFoundException>(error.InnerException);
 
-            var updated = Capability<IUpdateEntityCapability>().UpdateEntity(Video("nosuchvideo"), new NestedObject()).Result;
-
-            Assert.Null(updated);
+            Assert.ThrowsAsync<EntityNotFoundException>(() => Capability<IUpdateEntityCapability>().UpdateEntity(Video("nosuchvideo"), new NestedObject())).GetAwaiter().GetResult();
             Assert.Contains("Video 'nosuchvideo' not found in YouTube.", File.ReadAllText(LogFile()));
         }
 

@@ -51,6 +51,7 @@ namespace YouTubeEclProvider
 				catch (Exception ex)
 				{
 					outputFile.WriteLine("Error while saving youtube: " + ex.ToString());
+					throw;
 				}
 				finally
 				{
