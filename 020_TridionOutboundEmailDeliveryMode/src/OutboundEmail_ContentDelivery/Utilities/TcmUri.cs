@@ -249,14 +249,21 @@ namespace Tridion.OutboundEmail.ContentDelivery.Utilities
             break;
           case 3:
             // publication-id, item-id and item-type are supplied so we parse the type
-            itemType = (TcmItemType)int.Parse(chunks[2]);
+            int parsedType;
+            if (!int.TryParse(chunks[2], out parsedType))
+            {
+              return false;
+            }
+            itemType = (TcmItemType)parsedType;
             break;
         }
         if (2 == chunkCount || 3 == chunkCount)
         {
           // since we got 3 chunks or 2 it must be a valid uri, otherwise fail
-          publicationId = int.Parse(chunks[0]);
-          itemId = int.Parse(chunks[1]);
+          if (!int.TryParse(chunks[0], out publicationId) || !int.TryParse(chunks[1], out itemId))
+          {
+            return false;
+          }
           return
               // but also make sure the type is known
               Enum.IsDefined(typeof(TcmItemType), itemType)
