@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using Tridion.OutboundEmail.ContentDelivery.Profile;
 using Tridion.OutboundEmail.ContentDelivery.Segmentation;
@@ -27,6 +28,8 @@ namespace Backend.Tests.Delivery
                 var found = Contact.GetFromContactIdentificatonKeys("carl@example.org");
                 Assert.Equal(contact.Id.ItemId, found.Id.ItemId);
                 Assert.Equal("Carl", found.ExtendedDetails["NAME"].StringValue);
+                contact.Keywords.Add("tcm:5-12-1024");
+                Assert.Equal(new[] { "tcm:5-12-1024" }, new ArrayList(contact.Keywords).ToArray().Select(k => k.ToString()));
             }
             Assert.Throws<ContactAlreadyExistsException>(() =>
             {

@@ -39,7 +39,11 @@ namespace Tridion.OutboundEmail.ContentDelivery.Utilities
 
         public void CopyTo(Array array, int index)
         {
-            var arrayList = new ArrayList(this);
+            var arrayList = new ArrayList();
+            foreach (var item in this)
+            {
+                arrayList.Add(item);
+            }
             arrayList.CopyTo(array, index);
         }
 
