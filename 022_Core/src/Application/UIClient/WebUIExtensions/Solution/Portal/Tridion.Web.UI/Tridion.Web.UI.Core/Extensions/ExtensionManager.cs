@@ -20,6 +20,7 @@ namespace Tridion.Web.UI.Core.Extensibility
         private static List<DataExtender> _dataExtenders = null;
 
         private static DateTime lastModified = DateTime.MinValue;
+        private static DateTime _dataExtendersModified = DateTime.MinValue;
 
         /// <summary>
         /// Returns a collection of extensions applicable to for tabpages in the give context
@@ -855,7 +856,7 @@ namespace Tridion.Web.UI.Core.Extensibility
             try
             {
                 Monitor.Enter(_inUse, ref lockWasTaken);
-                if (_dataExtenders != null && ConfigurationManager.LastModifiedTime > lastModified)
+                if (_dataExtenders != null && ConfigurationManager.LastModifiedTime > _dataExtendersModified)
                 {
                     ResetCache();
                 }
@@ -898,7 +899,7 @@ namespace Tridion.Web.UI.Core.Extensibility
                                 throw;
                         }
                     }
-                    lastModified = ConfigurationManager.LastModifiedTime;
+                    _dataExtendersModified = ConfigurationManager.LastModifiedTime;
                 }
                 dataExtenders = new List<DataExtender>(_dataExtenders);
             }
