@@ -210,10 +210,17 @@ namespace Tridion.Web.UI.Core
                         {
                             if (osRes == null)
                             {
-                                osRes = rm.GetResourceSet(osCulture, true, true);
+                                osRes = engRes;
+                            }
+                            if (engRes == null)
+                            {
+                                engRes = osRes;
                             }
                         }
-                        BuildLocalizedStringsFromResourceSet(sb, resource.GetAttribute("clientname"), engRes, osRes);
+                        if (engRes != null)
+                        {
+                            BuildLocalizedStringsFromResourceSet(sb, resource.GetAttribute("clientname"), engRes, osRes);
+                        }
                     }
                 }
             }
