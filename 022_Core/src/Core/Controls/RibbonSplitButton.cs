@@ -126,7 +126,7 @@ namespace Tridion.Web.UI.Controls
 				{
 					contextMenuItem.SubMenus.Add(subMenuItem);
 					RibbonContextMenuItem cMenuItem = subMenuItem.Clone() as RibbonContextMenuItem;
-					cMenuItem.ID = "SUB_" + contextMenuItem.ID;
+					cMenuItem.ID = "SUB_" + subMenuItem.ID;
 					menuItems.Add(cMenuItem);
 				}
 			}
