@@ -143,6 +143,8 @@ namespace Tridion.Web.UI.Core.Extensibility
                 if (xmlParameter >= 0 && !string.IsNullOrEmpty(inputs[xmlParameter] as string))
                 {
                     request = new XmlTextReader(new StringReader((string)inputs[xmlParameter]));
+                    request.DtdProcessing = DtdProcessing.Prohibit;
+                    request.XmlResolver = null;
                 }
                 request = pipeline.ProcessRequest(request, context);
 
