@@ -313,7 +313,8 @@ namespace Tridion.Web.UI.Core
 
                             case "reference":
                                 string referencedCommandGroupName = fileNode.InnerText.Trim();
-                                AddResource(resources, referencedCommandGroupName, () => new CachedJsCommandsGroup(referencedCommandGroupName));
+                                if (!resources.ContainsKey(referencedCommandGroupName))
+                                    AddResource(resources, referencedCommandGroupName, () => new CachedJsCommandsGroup(referencedCommandGroupName));
                                 break;
                         }
                     }
