@@ -39,7 +39,7 @@ namespace Tridion.Web.UI.Core.Http
 
             if (String.Compare(System.IO.Path.GetExtension(request.Path), ".aspx", true) == 0 && String.IsNullOrEmpty(request.Params["mode"]))
             {
-                string userAgent = request.UserAgent;
+                string userAgent = request.UserAgent ?? String.Empty;
 
                 string cookieKey = ("B:" + userAgent.GetHashCode().ToString("X"));
 
