@@ -45,14 +45,14 @@ namespace Tridion.Web.UI.Core.Http
                 if (!string.IsNullOrEmpty(itemTypeName))
                 {
                     // First, try to find edit url for itemType in default configuration (Web.config)...
-                    XmlNode editUrl = _configurationManager.GetXmlNode(string.Format("cfg:Configuration/cfg:editors/cfg:editor[@name]/edt:Configuration/edt:settings/edt:editurls/edt:editurl[@itemtype=\"{0}\"]/@url", itemTypeName));
+                    XmlNode editUrl = _configurationManager.GetXmlNode(string.Format("cfg:Configuration/cfg:editors/cfg:editor[@name]/edt:Configuration/edt:settings/edt:editurls/edt:editurl[@itemtype={0}]/@url", ToXPathLiteral(itemTypeName)));
                     if (editUrl != null)
                     { // if found, determine what editor url to use
                         string editorname = editUrl.SelectSingleNode("../../../../../@name").Value;
                         string url = editUrl.Value;
 
                         // But... before concluding ... let's see if an extension overrides the editurl in default configuration
-                        editUrl = _configurationManager.GetEditorExtensionsXmlNode(editorname, string.Format("ext:editurls/edt:editurl[@itemtype=\"{0}\"]/@url", itemTypeName));
+                        editUrl = _configurationManager.GetEditorExtensionsXmlNode(editorname, string.Format("ext:editurls/edt:editurl[@itemtype={0}]/@url", ToXPathLiteral(itemTypeName)));
                         if (editUrl != null)
                         {
                             editorname = editUrl.SelectSingleNode("../../../../../../../@name").Value;
@@ -68,6 +68,19 @@ namespace Tridion.Web.UI.Core.Http
                 // Any other type: show error : throw HTTP exception "No item editor defined..."
                 throw new HttpException(string.Format("No item editor is defined for item type \"{0}\".", itemTypeName ?? ""));
             }
+        }
+
+        private static string ToXPathLiteral(string value)
+        {
+            if (!value.Contains("\""))
+            {
+                return "\"" + value + "\"";
+            }
+            if (!value.Contains("'"))
+            {
+                return "'" + value + "'";
+            }
+            return "concat(\"" + value.Replace("\"", "\", '\"', \"") + "\")";
         }
     }
 }
