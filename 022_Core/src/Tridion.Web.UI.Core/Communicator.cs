@@ -332,6 +332,7 @@ namespace Tridion.Web.UI.Core
 
 				EndpointAddress endpointAddress = new EndpointAddress(pWebCallInfo.RequestInfo.endpointUrl);
 				requestChannel = requestChannelFactory.CreateChannel(endpointAddress);
+				requestChannel.Closed += delegate { requestChannelFactory.Abort(); };
 				requestChannel.Open();
 			}
 			catch (Exception e)
@@ -348,6 +349,10 @@ namespace Tridion.Web.UI.Core
 					requestChannel.Abort();
 				}
 				requestChannel = null;
+				if (requestChannelFactory != null)
+				{
+					requestChannelFactory.Abort();
+				}
 
 				throw new Exception("Fail creating the channel to the underlying service endpoint", e);
 			}
