@@ -190,7 +190,7 @@ namespace Tridion.Web.UI.Controls
                     bool isAdded = false;
                     for (int i = 0; i < Controls.Count; i++)
                     {
-                        if (Controls[i].ID.CompareTo(extensionInfo.InsertBeforeControlID) == 0)
+                        if (Controls[i].ID != null && Controls[i].ID.CompareTo(extensionInfo.InsertBeforeControlID) == 0)
                         {
                             Controls.AddAt(i, option);
                             isAdded = true;
