@@ -29,7 +29,7 @@ namespace Tridion.Web.UI.Core
 				{
 					return match.Value;
 				}
-				return "url(" + match.Groups["q"].Value + new Uri(new Uri("http://host" + Utils.CombineUrls(baseUrl, "/")), url).AbsolutePath + match.Groups["q"].Value + ")";
+				return "url(" + match.Groups["q"].Value + new Uri(new Uri("http://host" + Utils.CombineUrls(baseUrl, "/")), url).GetComponents(UriComponents.PathAndQuery | UriComponents.Fragment, UriFormat.UriEscaped) + match.Groups["q"].Value + ")";
 			});
 		}
 	}
