@@ -33,6 +33,7 @@ namespace Tridion.Web.UI.Core.Diagnostics
 			return new List<object[]>
 			       {
 			       	new object[] {"Localization", "Amount of times localization of framework texts are performed", PerformanceCounterType.NumberOfItems64},
+			       	new object[] {"Preferences", "Incremented each time preferences are requested", PerformanceCounterType.NumberOfItems64},
 			       	new object[] {"Resources", "Incremented each time resources are requested", PerformanceCounterType.NumberOfItems64},
 			       	new object[] {"WebServiceMethod", "Average method calls per second", PerformanceCounterType.RateOfCountsPerSecond32},
 			       	new object[] {"Localize", "Incremented each time an item is localized", PerformanceCounterType.NumberOfItems64},
