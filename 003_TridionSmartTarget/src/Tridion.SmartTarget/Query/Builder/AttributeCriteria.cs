@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Garletor.Web.Experience.Client.Proxies.Query;
 using Tridion.SmartTarget.Utils;
 
@@ -287,7 +288,7 @@ namespace Tridion.SmartTarget.Query.Builder
             unchecked
             {
                 var hashCode = (Name?.GetHashCode() ?? 0);
-                hashCode = (hashCode * 397) ^ (Values?.GetHashCode() ?? 0);
+                hashCode = (hashCode * 397) ^ (Values?.Aggregate(0, (h, v) => h + (v?.GetHashCode() ?? 0)) ?? 0);
                 hashCode = (hashCode * 397) ^ (LowerBoundValue?.GetHashCode() ?? 0);
                 hashCode = (hashCode * 397) ^ (UpperBoundValue?.GetHashCode() ?? 0);
                 hashCode = (hashCode * 397) ^ (Operator?.GetHashCode() ?? 0);
