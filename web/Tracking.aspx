@@ -1,6 +1,6 @@
 <%@ Page Language="C#" Inherits="Tridion.OutboundEmail.ContentDelivery.OutboundEmailPage" %>
 <%@ Import Namespace="Tridion.OutboundEmail.ContentDelivery.Tracking" %>
-<%-- Outbound Email tracking page (issue 11): a=O|L|b (open, link, binary), p=the tracking parameter; records the action
+<%-- Outbound Email tracking page: a=O|L|b (open, link, binary), p=the tracking parameter; records the action
      in Audience Manager and redirects to the open image, the link or the error page. --%>
 <script runat="server">
     protected override void Page_Init(object sender, EventArgs e)

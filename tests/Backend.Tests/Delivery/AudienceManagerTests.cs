@@ -10,7 +10,7 @@ using AmTracking = Garletor.AudienceManager.ContentDelivery.Tracking.Tracking;
 
 namespace Backend.Tests.Delivery
 {
-    /// <summary>Jobs D1-D4 through the 018 API, against the Discovery and Audience Manager stand-ins.</summary>
+    /// <summary>Contacts, segments, digests and tracking through the 018 API, against the Discovery and Audience Manager stand-ins.</summary>
     [Collection("AudienceManager")]
     public class AudienceManagerTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Backend.Tests.Delivery
 {
-    /// <summary>Job D5: the 020 Outbound Email wrappers over 018, against the stand-ins.</summary>
+    /// <summary>The 020 Outbound Email wrappers over 018, against the stand-ins.</summary>
     [Collection("AudienceManager")]
     public class OutboundEmailTests
     {

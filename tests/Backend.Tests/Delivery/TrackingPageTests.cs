@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Backend.Tests.Delivery
 {
-    /// <summary>Job D4's 020 Tracking.Handler as the web back end's tracking page, through ASP.NET over web/.</summary>
+    /// <summary>020's Tracking.Handler as the web back end's tracking page, through ASP.NET over web/.</summary>
     [Collection("AudienceManager")]
     public class TrackingPageTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Backend.Tests.SmartTarget
 {
-    /// <summary>S3: the Experience Optimization client's query string form (its tracking calls run through the page tests).</summary>
+    /// <summary>The Experience Optimization client's query string form (its tracking calls run through the page tests).</summary>
     public class ExperienceClientTests
     {
         [Fact]

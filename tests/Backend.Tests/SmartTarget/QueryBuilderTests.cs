@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Backend.Tests.SmartTarget
 {
-    /// <summary>S4 and S5: the query builder's Parse and criteria, run against the Experience stand-in.</summary>
+    /// <summary>The query builder's Parse and criteria, analytics and experiments, run against the Experience stand-in.</summary>
     public class QueryBuilderTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Backend.Tests.SmartTarget
 {
-    /// <summary>S1, S2, S5: the SmartTarget page (web/smarttarget.aspx) through ASP.NET against the Experience stand-in.</summary>
+    /// <summary>The SmartTarget page (web/smarttarget.aspx) through ASP.NET against the Experience stand-in.</summary>
     public class SmartTargetPageTests
     {
         private static string Region(string html, string region)

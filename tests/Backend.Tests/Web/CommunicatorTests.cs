@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Backend.Tests.Web
 {
-    // W8: the Communicator batches JSON calls to the same host's services (over HTTP: it calls back into its own host).
+    // The Communicator batches JSON calls to the same host's services (over HTTP: it calls back into its own host).
     public class CommunicatorTests
     {
         [Fact]

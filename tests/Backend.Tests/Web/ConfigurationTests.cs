@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Backend.Tests.Web
 {
-    // W1 rules: the configuration is validated against the schemas, per merged file; the extensibility pipeline that
+    // Configuration rules: the configuration is validated against the schemas, per merged file; the extensibility pipeline that
     // the configuration's data extenders run through.
     public class ConfigurationTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Backend.Tests.Web
 {
-    // W1/W2: the configuration and the resource handlers of 022, through ASP.NET over web/.
+    // The configuration and the resource handlers of 022, through ASP.NET over web/.
     public class HandlerTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Backend.Tests.Web
 {
-    // W3/W4: the HTTP modules and the pages of 022, through ASP.NET over web/.
+    // The HTTP modules and the pages of 022, through ASP.NET over web/.
     public class ModuleAndPageTests
     {
         private const string Service = "/Core/Services/Communicator.svc/Invoke";

@@ -13,7 +13,7 @@ using YouTubeEclProvider;
 
 namespace Backend.Tests.YouTube
 {
-    // C5: the YouTube connector started as the Connector Framework host starts it, against the YouTube Data API stand-in.
+    // The YouTube connector started as the Connector Framework host starts it, against the YouTube Data API stand-in.
     public class YouTubeConnectorTests : IDisposable
     {
         private const string Channel = "UCuAXFkgsw1L7xaCfnd5JJOw";
