@@ -243,9 +243,9 @@ namespace Tridion.ContentManager.CoreService.Legacy
                 foreach (XmlElement value in element.ChildNodes.OfType<XmlElement>()) list.Add(ReadValue(plain.GetGenericArguments()[0], value));
                 return list;
             }
-            var value2 = Activator.CreateInstance(plain);
-            ReadProperties(value2, element);
-            return value2;
+            var instance = Activator.CreateInstance(plain);
+            ReadProperties(instance, element);
+            return instance;
         }
     }
 }
