@@ -83,6 +83,8 @@ namespace Backend.Tests.SmartTarget
             var r = WebApp.Get(href);
             Assert.Equal(302, r.Status);
             Assert.Equal("/article.aspx?id=tcm:5-112", r.Header("Location"));
+            // an untracked link to another site is not followed
+            Assert.Null(WebApp.Get("/redirect.ashx?url=http%3a%2f%2fother.example%2flogin").Header("Location"));
             lock (server.Events)
             {
                 var conversion = server.Events.Last(e => (string)e["eventType"] == "Conversion");

@@ -124,6 +124,7 @@ namespace Backend.Tests.Web
             Assert.Equal(Encoding.Unicode.GetBytes("hé"), r.Body);
             var utf8 = WebApp.Get("/DownloadText.axd?fileName=a.txt&content=h%C3%A9");
             Assert.Equal(Encoding.UTF8.GetBytes("hé"), utf8.Body);
+            Assert.Equal("attachment; filename=setup.bat.txt", WebApp.Get("/DownloadText.axd?fileName=setup.bat&content=x").Header("Content-Disposition"));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Web;
 using System.Web.SessionState;
 
@@ -15,11 +16,13 @@ namespace Tridion.SmartTarget.Analytics
                 return;
             }
 
+            bool tracked = false;
             if (!string.IsNullOrEmpty(encodedData))
             {
                 TrackingUrlParameter parameter = new TrackingUrlParameter(redirectUrl);
                 if (parameter.Deserialize(encodedData))
                 {
+                    tracked = true;
                     ExperimentDimensions dimensions = parameter.Dimensions;
             
                     AnalyticsMetaData metaData = AnalyticsMetaData.FromRequest(context.Request, context.Session);
@@ -33,8 +36,12 @@ namespace Tridion.SmartTarget.Analytics
                 }
             }
 
-            // Redirect
-            context.Response.Redirect(redirectUrl);
+            // Redirect: to another site only along a tracked link, whose data reads with its url
+            Uri target;
+            if (tracked || (Uri.TryCreate(context.Request.Url, redirectUrl, out target) && target.Authority == context.Request.Url.Authority))
+            {
+                context.Response.Redirect(redirectUrl);
+            }
         }
         
         public bool IsReusable 

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 
 namespace Tridion.Web.UI.Core.Http
@@ -63,7 +64,12 @@ namespace Tridion.Web.UI.Core.Http
             string content = GetRequestParameterByName(context, "content");
             string isUnicodeTemp = GetRequestParameterByName(context, "isUnicode");
 
-            string decodeFileName = HttpUtility.UrlDecode(saveFileName);
+            // The name keeps no header syntax or folder, and a name of no text kind gets the .txt extension
+            string decodeFileName = Regex.Replace(HttpUtility.UrlDecode(saveFileName), "[\\x00-\\x1f\"\\\\/:;]", "_");
+            if (!Regex.IsMatch(decodeFileName, "\\.(txt|csv|xml|json)$", RegexOptions.IgnoreCase))
+            {
+                decodeFileName += ".txt";
+            }
             string decodeContent = HttpUtility.UrlDecode(content);
             string decodeIsUnicode = isUnicodeTemp;
 
